@@ -1,0 +1,9 @@
+namespace SyvoVia.Models
+{
+    public enum TransmissionReportEnum
+    {
+        None = 'N',
+        Periodic = 'P',
+        Monthly = 'M',
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Valmebex.Phocus.PhocusCore.Commands.Configuration
+{
+    public class CFGWrite : PhocusCommand
+    {
+        private const String COMMAND = "CFGWRITE";
+
+        public CFGWrite()
+            : base(COMMAND)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Valmebex.Phocus.PhocusCore.Commands.Configuration
+{
+    public class CFGWriteHyQ
+    {
+        public CFGWriteHyQ()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Valmebex.Phocus.PhocusCore.Data
+{
+    public enum RecContent
+    {
+        Unknown,
+        Log,
+        Deployment
+    }
+}

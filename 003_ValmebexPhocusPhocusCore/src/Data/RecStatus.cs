@@ -1,0 +1,9 @@
+namespace Valmebex.Phocus.PhocusCore.Data
+{
+    public enum RecStatus
+    {
+        Suitable,
+        Other,
+        LowRSSI
+    }
+}

@@ -1,0 +1,6 @@
+namespace Valmebex.Data
+{
+    class ValmebexProjectType
+    {
+    }
+}
