@@ -13,7 +13,7 @@ namespace Valmebex.Data
 
         public Dictionary<UnitsEnum, UnitPair> Units { get; private set; }
 
-        internal UnitGroup(UnitsEnum baseUnit, DataTypeEnum dataType, IEnumerable<UnitPair> unitsPairs)
+        internal UnitGroup(UnitsEnum baseUnit, DataTypeEnum dataType, params UnitPair[] unitsPairs)
         {
             //
             // Store the base unit
