@@ -1963,7 +1963,7 @@ namespace Valmebex.SydeRex.Application
             {
                 locker.EnterWriteLock();
 
-                var deviceToRemove = m_ConnectedDevices.FirstOrDefault();
+                var deviceToRemove = m_ConnectedDevices.FirstOrDefault(d => d.DeviceSerial == e.DeviceSerial);
 
                 RemoveDevice(deviceToRemove);
 

@@ -69,6 +69,7 @@ namespace Valmebex.SydeRex.Application
         {
             DeviceLock = new ReaderWriterLockSlim();
             m_Device = commsDevice;
+            DeviceSerial = commsDevice.DeviceSerial;
         }
 
 

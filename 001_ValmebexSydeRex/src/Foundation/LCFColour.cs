@@ -1,7 +1,5 @@
-using Valmebex.SydeRex.Database;
-using Valmebex.SydeRex.Database.Model;
 using Valmebex.SydeRex.Properties;
-using Valmebex.Utilities.TypeConverterExtensions;
+using Valmebex.SydeRex.Foundation.Indicators;
 using System;
 using System.ComponentModel;
 using System.Collections.ObjectModel;

@@ -2,7 +2,6 @@
  * Code-behind for a view whose markup holds only an empty grid; constructing it just loads that
  * markup through InitializeComponent.
  */
-using Valmebex.SydeRex.Presentation.ViewModel;
 using System.Windows.Controls;
 
 namespace Valmebex.SydeRex.Presentation

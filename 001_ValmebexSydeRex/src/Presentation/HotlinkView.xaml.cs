@@ -2,7 +2,6 @@
  * Code-behind that only loads its markup: two buttons in a stack panel, plus a visual-state group
  * holding Closable and NotClosable states.
  */
-using Valmebex.SydeRex.Presentation.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 

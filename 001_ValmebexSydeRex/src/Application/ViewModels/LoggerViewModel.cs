@@ -117,7 +117,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
             EventHandler handler = Logfuncselected;
             if (handler != null)
             {
-                handler(this, EventArgs.Empty);
+                handler(this, System.EventArgs.Empty);
             }
         }
 

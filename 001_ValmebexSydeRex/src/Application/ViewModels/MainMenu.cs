@@ -214,6 +214,11 @@ namespace Valmebex.SydeRex.Application.ViewModels
                 {
                     Nav.Service.NavigateTo(new SettingsViewModel(m_context), true);
                 });
+
+            RemoteSettings = new RelayCommand(p =>
+                {
+                    Nav.Service.NavigateTo(new ProgramRemoteViewModel(m_context), true);
+                });
             IsDeviceConnected = Device.Manager.isDeviceConnected;
 
             SettingsEnabled = true;

@@ -2,9 +2,7 @@ using System.Threading;
 
 using Valmebex.MVVM;
 using Valmebex.MVVM.Messaging;
-using Valmebex.Module;
 using Valmebex.Data;
-using Valmebex.SydeRex.Power;
 using Valmebex.SydeRex.Foundation;
 using Valmebex.SydeRex.SydeRexDatabase;
 using System.Windows;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Valmebex.MVVM;
 using Valmebex.MVVM.Messaging;
 using System.ComponentModel;
-using Valmebex.Module;
 using Valmebex.Data;
 using Valmebex.SydeRex.Foundation;
 using Valmebex.SydeRex.SydeRexDatabase;

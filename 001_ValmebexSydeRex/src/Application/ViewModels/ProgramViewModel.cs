@@ -7,7 +7,6 @@ using Valmebex.MVVM;
 using Valmebex.MVVM.Messaging;
 using Valmebex.SydeRex.Foundation;
 using Valmebex.SydeRex.SydeRexDatabase;
-using Valmebex.SydeRex.Application.Models;
 using Valmebex.Utilities;
 using System.Threading.Tasks;
 using System.Threading;
@@ -962,7 +961,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
             try
             {
                 this.DisplayReadBackError = false; //reset
-                var config = this.Device.ReadDeviceConfig();
+                var config = Device.ReadDeviceConfig();
                 if (config != null)
                 {
                     this.SelectedConfig = config;
@@ -995,7 +994,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
         {
             canProgram = false;
 
-            this.Device.CancelReadback();
+            Device.CancelReadback();
         }
         #endregion
     }
