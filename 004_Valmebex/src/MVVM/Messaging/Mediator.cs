@@ -85,7 +85,8 @@ namespace Valmebex.MVVM.Messaging
 					}
 					next = m_Pending.Dequeue();
 				}
-				next();
+				try { next(); }
+				catch (Exception ex) { Utilities.Log.Error("Mediator", "A message sink failed", ex); }
 			}
 		}
 
