@@ -223,6 +223,9 @@ namespace Valmebex.CommsObserver
         /// 	PC This command was cancelled by the user
         /// </summary>
         PC_USER_CANCELLED = 998,
+        LOG_NEW_DATA = OK,
+        LOG_END_DATA = NO_LOG,
+        unknown_error = PC_FAILURE,
         /// <summary>
         /// 	PC Other (miscellaneous) fault.
         /// </summary>
