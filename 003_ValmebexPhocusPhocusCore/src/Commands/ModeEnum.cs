@@ -8,6 +8,7 @@ namespace Valmebex.Phocus.PhocusCore.Commands
         Infrared = 0,
         Radio,
         Local,
-        Error
+        Error,
+        Wired = Local
     }
 }

@@ -161,7 +161,11 @@ namespace Valmebex.Phocus.PhocusCore.Commands
             Normal,
             ChangesOnly,
             Query,
-            Help
+            Help,
+            CommandWithSymbolOnly = Query,
+            CommandWithValue = Normal,
+            Serial = Normal,
+            Binary = Normal
         }
 
         public virtual bool VerifyResponse(String a_Data)

@@ -25,7 +25,8 @@ namespace Valmebex.Phocus.PhocusCore.Commands
             /// <summary>
             /// The sync with UTC GPS time, time difference automatically calculated and date changed
             /// </summary>
-            Difference
+            Difference,
+            Set = Difference
         }
 
         /// <summary>

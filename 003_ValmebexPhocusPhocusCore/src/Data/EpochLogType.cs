@@ -12,6 +12,8 @@ namespace Valmebex.Phocus.PhocusCore.Data
         RESET =				4,
         MODEM =				5,
         INTERMEDIATE_BINS =	6,
-        SURVEY =			15
+        SURVEY =			15,
+        Logging =			NOISE_LOGGING,
+        Histogram =			INTERMEDIATE_BINS
     }
 }

@@ -4,6 +4,7 @@ namespace Valmebex.Phocus.PhocusCore.Data
     {
         Unknown,
         Log,
-        Deployment
+        Deployment,
+        SymphonieRecord = Deployment
     }
 }

@@ -12,7 +12,7 @@ namespace Valmebex.Phocus.PhocusCore.Commands.Audio
 
         private const String COMMAND = "FSDIR";
         private const String INFO_REGEX_STRING = @"^(?<size>\d+)\t" +
-            @"Audio recording \((?<id>\d+), (?<rectime>\d{1,2}/\d{1,2}/\d{1,2} \d{1,2}:\d{1,2}:\d{1,2})\)$";
+            @"Audio recording \((?<id>[0-9A-Fa-f]+), (?<rectime>\d{1,2}/\d{1,2}/\d{1,2} \d{1,2}:\d{1,2}:\d{1,2})\)$";
         private static Regex INFO_REGEX = new Regex(INFO_REGEX_STRING);
 
         #endregion
