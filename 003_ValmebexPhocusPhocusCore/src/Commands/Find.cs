@@ -9,7 +9,7 @@ namespace Valmebex.Phocus.PhocusCore.Commands
     public class Find : PhocusCommand
     {
         private const string COMMAND = "FIND";
-        private const string LOGGER = "LOGGER";
+        private const string LOGGER = "LOGGER ";
 
         public List<int> LoggersInRange { get; private set; }
 
