@@ -151,7 +151,16 @@ namespace DeviceSimulator
             int eq = body.IndexOf('=');
             string command = (eq < 0 ? body : body.Substring(0, eq)).Trim().TrimEnd('?').ToUpperInvariant();
             string[] values = eq < 0 ? null : SPLIT.Split(body.Substring(eq + 1));
-            int code = request.Length > 80 ? OVERFLOW_ERROR : Dispatch(command, values, toDevice, reply);
+            int code;
+            try
+            {
+                code = request.Length > 80 ? OVERFLOW_ERROR : Dispatch(command, values, toDevice, reply);
+            }
+            catch (FormatException)
+            {
+                reply.Clear();
+                code = PARAM_BAD;
+            }
             reply.Add(string.Format("*{0} {1}", code, CODE_TEXT[code]));
             return reply;
         }
