@@ -11,7 +11,7 @@ namespace DeviceSimulator
 {
     public class Simulator
     {
-        #region Wire details not fixed by the 003 commands yet (adjust here)
+        #region Wire details of the 003 commands
 
         private const string MODE = "MODE", CHG = "CHG", AUTOWAKE = "AUTOWAKE", LI = "LI", RECDL = "RECDL", RECC = "RECC", FIND = "FIND";
 
@@ -23,11 +23,11 @@ namespace DeviceSimulator
             Add(reply, "VERSION", unit.Version);
         }
 
-        // FIND: one key per logger in radio range, `<index>: <hex serial>`.
+        // FIND: one key per logger in radio range, `LOGGER <n>: <hex serial>`.
         private static void FindReply(IEnumerable<Unit> loggers, List<string> reply)
         {
             int i = 0;
-            foreach (Unit logger in loggers) Add(reply, (i++).ToString(), logger.SerialText);
+            foreach (Unit logger in loggers) Add(reply, "LOGGER " + (++i), logger.SerialText);
         }
 
         // RECDL: the report text the program logs.
@@ -42,7 +42,7 @@ namespace DeviceSimulator
             return driveBy ? "2" : "0";
         }
 
-        // CORDUMP `!` line: hex text of 16-bit little-endian signed samples, noise samples then radio samples.
+        // CORDUMP `!` line: 4 hex digits per signed 16-bit sample, most significant first, noise samples then radio samples.
         private static string AudioLine(Sound s)
         {
             var sb = new StringBuilder("!");
@@ -408,7 +408,7 @@ namespace DeviceSimulator
             {
                 double x = 0.5 * Math.Sin(2 * Math.PI * hz * i / rate) + 0.2 * (random.NextDouble() * 2 - 1);
                 ushort sample = (ushort)(short)Math.Round(amplitude * x);
-                sb.Append((sample & 0xFF).ToString("X2")).Append((sample >> 8).ToString("X2"));
+                sb.Append(sample.ToString("X4"));
             }
         }
     }
