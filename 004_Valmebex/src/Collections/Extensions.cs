@@ -76,7 +76,7 @@ namespace Valmebex.Collections
         {
             if ( startIndex < destinationIndex )
             {
-                list.Insert( destinationIndex, list[startIndex] );
+                list.Insert( destinationIndex + 1, list[startIndex] );
                 list.RemoveAt( startIndex );
             }
             else if ( startIndex > destinationIndex )
