@@ -252,14 +252,14 @@ namespace Valmebex.Data
             groups.Add( new UnitGroup( UnitsEnum.Volts, DataTypeEnum.REDOX ) );
 
             groups.Add( new UnitGroup( UnitsEnum.MicroSiemens, DataTypeEnum.Conductivity,
-                new UnitPair( UnitsEnum.MilliSiemens, 1000 ) ) );
+                new UnitPair( UnitsEnum.MilliSiemens, 0.001m ) ) );
             groups.Add( new UnitGroup( UnitsEnum.DegreesCentigrade, DataTypeEnum.Temperature,
                         new UnitPair( UnitsEnum.DegreesFarenheit,
                             ( decimal p ) => ( p*9m/5m+32m ),
                             ( decimal p ) => ( ( p-32m )*5m/9m ) ),
                         new UnitPair( UnitsEnum.DegreesKelvin,
-                            ( decimal p ) => p + 274.16m,
-                            ( decimal p ) => p - 274.16m
+                            ( decimal p ) => p + 273.15m,
+                            ( decimal p ) => p - 273.15m
                         ) ) );
 
             groups.Add( new UnitGroup( UnitsEnum.MilliJoulesPerCentimetreSquared, DataTypeEnum.UVEnergy ) );
