@@ -103,7 +103,7 @@ namespace Valmebex.Threading
 
 			if (sender is ISubroutine)
 			{
-				Subroutine syncSub = sender as Subroutine;
+				ISubroutine syncSub = (ISubroutine)sender;
 				// Unsubscribing keeps a subroutine that is yielded again from advancing the chain
 				// twice.
 				syncSub.Completed -= ExecuteNext;
@@ -111,7 +111,7 @@ namespace Valmebex.Threading
 				if (syncSub.SyncContext != null)
 					synccontext = syncSub.SyncContext;
 
-				issynchronised = syncSub.IsSynchronised;
+				issynchronised = (sender as Subroutine)?.IsSynchronised ?? true;
 			}
 
 			bool hasNext = false;
