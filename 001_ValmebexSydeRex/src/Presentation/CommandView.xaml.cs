@@ -1,6 +1,6 @@
 /*
- * Code-behind for a view whose markup holds only an empty grid; constructing it just loads that
- * markup through InitializeComponent.
+ * Code-behind for the view of a CommandViewModel: a button with its label and tooltip that runs its
+ * command; constructing it just loads that markup through InitializeComponent.
  */
 using Valmebex.SydeRex.Presentation.ViewModel;
 using System.Windows.Controls;
