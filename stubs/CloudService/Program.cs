@@ -17,7 +17,7 @@ using System.Xml.Linq;
 
 namespace CloudService
 {
-    public static class Program
+    static class Program
     {
         static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/", Tempuri = "http://tempuri.org/";
         static readonly object Gate = new object();
