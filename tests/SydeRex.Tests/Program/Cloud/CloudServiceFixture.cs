@@ -53,6 +53,10 @@ namespace SydeRex.Tests.Program.Cloud
             Settings.Default.RemotePassword = Password;
             // Mono's WCF client ignores the binding's ProxyAddress (set by RemoteRoutine) and takes the default proxy.
             if (mono) WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + Port);
+            // Mono's WCF looks the endpoint's contract name up as a type name before it reads every type of every
+            // assembly, which fails on the program's WPF types: name the contract's assembly for it.
+            if (mono) AppDomain.CurrentDomain.TypeResolve += (s, e) =>
+                e.Name == "PhocusServiceClient.IPhocus3Logger" ? typeof(Valmebex.SydeRex.PhocusServiceClient.IPhocus3Logger).Assembly : null;
         }
 
         public void Dispose()
