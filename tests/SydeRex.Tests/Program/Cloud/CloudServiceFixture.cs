@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Valmebex.SydeRex.Properties;
 
@@ -53,10 +54,19 @@ namespace SydeRex.Tests.Program.Cloud
             Settings.Default.RemotePassword = Password;
             // Mono's WCF client ignores the binding's ProxyAddress (set by RemoteRoutine) and takes the default proxy.
             if (mono) WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + Port);
-            // Mono's WCF looks the endpoint's contract name up as a type name before it reads every type of every
-            // assembly, which fails on the program's WPF types: name the contract's assembly for it.
-            if (mono) AppDomain.CurrentDomain.TypeResolve += (s, e) =>
-                e.Name == "PhocusServiceClient.IPhocus3Logger" ? typeof(Valmebex.SydeRex.PhocusServiceClient.IPhocus3Logger).Assembly : null;
+            // Mono's WCF (ConfigUtil.GetTypeFromConfigString) finds the endpoint's contract by its ConfigurationName
+            // in a cache it fills by reading every type of every loaded assembly, which throws on the program's WPF
+            // types: give the cache the entry that reading would have made.
+            if (mono)
+            {
+                var wcf = typeof(Valmebex.SydeRex.PhocusServiceClient.Phocus3LoggerClient).BaseType.Assembly;
+                var found = Activator.CreateInstance(wcf.GetType("System.ServiceModel.Configuration.NamedConfigType", true), true);
+                found.GetType().GetProperty("Name").SetValue(found, "PhocusServiceClient.IPhocus3Logger");
+                found.GetType().GetProperty("Category").SetValue(found, 1); // NamedConfigCategory.Contract
+                found.GetType().GetProperty("Type").SetValue(found, typeof(Valmebex.SydeRex.PhocusServiceClient.IPhocus3Logger));
+                ((System.Collections.IList)wcf.GetType("System.ServiceModel.Configuration.ConfigUtil", true)
+                    .GetField("cached_named_config_types", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Add(found);
+            }
         }
 
         public void Dispose()
