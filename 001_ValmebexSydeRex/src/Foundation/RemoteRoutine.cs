@@ -275,14 +275,14 @@ namespace Valmebex.SydeRex.Foundation
 
         /// <summary>
         /// Returns the exception message if sign-in throws, "Invalid Credentials" for a rejected
-        /// login, "No Data" when the database holds no loggers, and otherwise "OK"; conversion and
-        /// per-logger upload failures are only logged.
+        /// login, "No Data" when the database holds no loggers, the last conversion or upload
+        /// failure's message if any logger failed (the others are still sent), and otherwise "OK".
         /// </summary>
         string IPhocusRoutine.UploadLoggers(string Username, string Password)
         {
             Guid userId = new Guid();
             int resultInt = 0;
-            string result;
+            string result = "OK";
 
             try
             {
@@ -320,6 +320,7 @@ namespace Valmebex.SydeRex.Foundation
                             catch (Exception ex)
                             {
                                 Log.Error("CASTING", ex);
+                                result = ex.Message;
                             }
                         }
 
@@ -336,6 +337,7 @@ namespace Valmebex.SydeRex.Foundation
                                     catch (Exception ex)
                                     {
                                         Log.Error("SERVICE", ex);
+                                        result = ex.Message;
                                     }
                                 }
                             }
@@ -359,7 +361,7 @@ namespace Valmebex.SydeRex.Foundation
                 return "Invalid Credentials";
             }
 
-            return "OK";
+            return result;
         }
 
         bool IPhocusRoutine.CanAuto() { return false; }

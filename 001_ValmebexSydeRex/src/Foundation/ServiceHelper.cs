@@ -415,6 +415,7 @@ namespace Valmebex.SydeRex.Foundation
                 Toast showToast = new Toast();
                 showToast.DisplayName = e.Message;
                 Mediator.PostMessage(MessageKeys.ShowToast, showToast);
+                throw;
             }
             return "";
         }

@@ -117,7 +117,7 @@ namespace SydeRex.Tests.Program.Cloud
         }
 
         [Fact]
-        public void UploadWithAWrongPasswordSaysTheCredentialsAreInvalidAndDeletesNothing()
+        public void UploadThatIsRefusedOrFailsDeletesNothing()
         {
             NewDataFolder();
             SaveLogger(0x2B3C);
@@ -129,6 +129,17 @@ namespace SydeRex.Tests.Program.Cloud
             Assert.True(toasts.Saw("Invalid Credentials"));
             Assert.False(DatabaseEmpty());
             Assert.False(File.Exists(StoredFile(0x2B3C)));
+
+            // The service fails (500) on a logger whose stored record it cannot read; the other logger still goes up.
+            SaveLogger(0x2B3D);
+            File.WriteAllText(StoredFile(0x2B3D), "{unreadable");
+            Settings.Default.RemotePassword = CloudServiceFixture.Password;
+            lock (toasts.Texts) toasts.Texts.Clear();
+            page.UploadCommand.Execute(null);
+            Assert.True(SpinWait.SpinUntil(() => page.UploadFinished, 60000));
+            Assert.True(toasts.Saw("Data has not been deleted"));
+            AssertStored(0x2B3C);
+            using (var db = DbAdapter.GetNewAdapter()) Assert.Equal(2, db.Loggers.Count());
         }
 
         [Fact]
