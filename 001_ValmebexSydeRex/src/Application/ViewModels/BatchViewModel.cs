@@ -369,6 +369,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
 		{
 			BatchCollection.Clear();
 			BatchCollection.Add(new BatchDetail() { description = Properties.Resources.sSelectBatchLabel, batch_id = long.MinValue });
+			BatchCollection.Add(new BatchDetail() { description = Properties.Resources.sCreateNewBatch, batch_id = -1 });
 			using (SydeRexEntities conetxt = DbAdapter.GetNewAdapter())
 			{
 				BatchCollection.AddRange(conetxt.BatchDetails.Include("Loggers"));
@@ -637,7 +638,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
 				{
 					batch = new BatchDetail();
 					batch.description = SelectedBatch.description;
-					batch.Loggers = SelectedBatch.Loggers;
+					batch.Loggers = SelectedBatch.Loggers.Select(l => context.Loggers.Find(l.serial) ?? l).ToList();
 					context.BatchDetails.Add(batch);
 					context.SaveChanges();
 				}
