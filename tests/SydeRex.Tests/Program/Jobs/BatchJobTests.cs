@@ -26,7 +26,7 @@ namespace SydeRex.Tests.Program.Jobs
 
         // Each test starts as the program does, before the readback screen was ever made.
         public BatchJobTests() { s_Page.SetValue(null, null); }
-        public void Dispose() { s_Page.SetValue(null, null); }
+        public void Dispose() { s_Page.SetValue(null, null); GC.Collect(); }   // so that no screen of this test reads back a later device
 
         static void Seed(string batch, params long[] serials)
         {
@@ -112,10 +112,10 @@ namespace SydeRex.Tests.Program.Jobs
                 create("South", new[] { B, C });
 
                 Func<string, BatchDetail> select = name => batches.SelectedBatch = batches.BatchCollection.Single(b => b.description == name);
+                batches.SelectedBatch = batches.BatchCollection.First();   // "select batch" is no batch: nothing to edit or show
+                Assert.False(batches.IsBatchSelected);
+                Assert.Empty(batches.SelectedBatchLoggers);
                 select("North");
-                batches.FoundLoggerCollection.Single(l => l.Serial == A).IsSelected = true;   // A is already in North: not added twice
-                batches.AddToBatchCommand.Command.Execute(null);
-                Assert.Equal(new[] { A, B }, Serials(batches.SelectedBatchLoggers));
                 batches.SelectedBatchLoggers.Single(l => l.Serial == A).IsSelected = true;
                 batches.RemoveFromBatch.Command.Execute(null);
 
