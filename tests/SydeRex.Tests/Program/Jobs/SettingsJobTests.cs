@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using GeneralSettings;
+using SydeRex.Tests.Program.Support;
+using Valmebex.MVVM;
+using Valmebex.MVVM.Messaging;
+using Valmebex.SydeRex.Application;
+using Valmebex.SydeRex.Application.ViewModels;
+using Valmebex.SydeRex.SydeRexDatabase;
+using Xunit;
+using UserSettings = Valmebex.SydeRex.Properties.Settings;
+
+namespace SydeRex.Tests.Program.Jobs
+{
+    // The main window's shell as the program makes it, and the user settings put back as they were.
+    sealed class ShellHost : IShellView, IDisposable
+    {
+        static readonly string[] Names = { "IsRestricted", "ProxyAuto", "ProxyDomain", "ProxyPort", "ProxyUsername", "ProxyPassword", "RemoteUsername", "RemotePassword" };
+        readonly object[] m_Values = Names.Select(n => UserSettings.Default[n]).ToArray();
+        readonly string m_DBPath = GeneralSettings.Settings.Default.DBPath;
+        public SynchronizationContext Context { get; } = new SynchronizationContext();
+        public ShellViewModel Shell { get; }
+        public ShellHost() { Shell = new ShellViewModel(this); }
+        public void Close() { }
+
+        // Runs a menu command and waits for the new page it shows.
+        public T Open<T>(RelayCommand command) where T : Page
+        {
+            var before = Shell.CurrentPage;
+            command.Execute(null);
+            DeviceSide.Wait(() => Shell.CurrentPage != before && Shell.CurrentPage is T, typeof(T).Name);
+            return (T)Shell.CurrentPage;
+        }
+
+        public void Toast(string text) => DeviceSide.Wait(() => Shell.Toast?.DisplayName == text, "the toast " + text);
+
+        public void Dispose()
+        {
+            for (int i = 0; i < Names.Length; i++) UserSettings.Default[Names[i]] = m_Values[i];
+            UserSettings.Default.Save();
+            LocationSettings.SetDBPath(m_DBPath);
+        }
+    }
+
+    [Collection("DataFolder")]
+    public class SettingsJobTests
+    {
+        static int Batches(string description)
+        {
+            using (var ctx = DbAdapter.GetNewAdapter()) return ctx.BatchDetails.Count(b => b.description == description);
+        }
+
+        [Fact]
+        public void SaveTakesANewDataFolderForTheDatabaseAndKeepsProxyAndCredentials()
+        {
+            using (var side = new DeviceSide())
+            using (var host = new ShellHost())
+            {
+                using (var ctx = DbAdapter.GetNewAdapter()) { ctx.BatchDetails.Add(new BatchDetail { description = "North" }); ctx.SaveChanges(); }
+                var settings = host.Open<SettingsViewModel>(host.Shell.MainMenu.Settings);
+                Assert.Equal(side.DataFolder, settings.DBPath);
+                string other = Path.Combine(side.DataFolder, "other");
+                settings.DBPath = other;
+                settings.Username = "surveyor"; settings.Password = "secret";
+                settings.AutoProxy = false; settings.ProxyDomain = "http://127.0.0.1"; settings.ProxyPort = "8080";
+                settings.ProxyUsername = "proxyuser"; settings.ProxyPassword = "proxypass";
+                settings.SaveCommand.Command.Execute(null);
+                host.Toast("Settings saved");
+                Assert.True(File.Exists(Path.Combine(other, DbAdapter.FileName)));
+                Assert.Equal(0, Batches("North"));
+                using (var ctx = DbAdapter.GetNewAdapter()) Assert.Equal("Default", ctx.Configurations.Find(0L).name);
+
+                // Kept: read back from the saved settings by a new settings page.
+                UserSettings.Default.Reload();
+                var again = host.Open<SettingsViewModel>(host.Shell.MainMenu.Settings);
+                Assert.Equal(new object[] { other, "surveyor", "secret", false, true, "http://127.0.0.1", "8080", "proxyuser", "proxypass" },
+                    new object[] { again.DBPath, again.Username, again.Password, again.AutoProxy, again.ProxyEdit, again.ProxyDomain, again.ProxyPort, again.ProxyUsername, again.ProxyPassword });
+
+                // Back to the first folder: its database (and batch) is the one in use again.
+                again.DBPath = side.DataFolder;
+                again.SaveCommand.Command.Execute(null);
+                Assert.Equal(side.DataFolder, LocationSettings.GetCurrentPhocusDBPath());
+                Assert.Equal(1, Batches("North"));
+            }
+        }
+
+        [Fact]
+        public void RestoreGivesBackTheDefaultPathAndAReadbackLocksTheFolder()
+        {
+            using (new DeviceSide())
+            using (var host = new ShellHost())
+            {
+                var settings = host.Open<SettingsViewModel>(host.Shell.MainMenu.Settings);
+                settings.RestoreCommand.Command.Execute(null);
+                host.Toast("Default path restored");
+                Assert.Equal(LocationSettings.GetDefaultPath(), settings.DBPath);
+                Assert.Equal(LocationSettings.GetDefaultPath(), LocationSettings.GetCurrentPhocusDBPath());
+
+                Assert.True(settings.ReadBackFinished);
+                Mediator.PostMessage(MessageKeys.CannotUpdateDataPath);
+                DeviceSide.Wait(() => !settings.ReadBackFinished, "the folder to lock");
+                Mediator.PostMessage(MessageKeys.CanUpdateDataPath);
+                DeviceSide.Wait(() => settings.ReadBackFinished, "the folder to unlock");
+            }
+        }
+
+        [Fact]
+        public void AboutShowsTheVersionsAndTheRestrictedFlagSavedInSettings()
+        {
+            using (new DeviceSide())
+            using (var host = new ShellHost())
+            {
+                var about = host.Open<AboutViewModel>(host.Shell.MainMenu.About);
+                Assert.Equal(typeof(AboutViewModel).Assembly.GetName().Version.ToString(), about.VersionNumber);
+                Assert.Equal("1.0", about.DatabaseVersion);
+                Assert.Equal("", about.Restricted);
+                Assert.True(host.Shell.MainMenu.IsNotRestricted);
+
+                var settings = host.Open<SettingsViewModel>(host.Shell.MainMenu.Settings);
+                settings.IsRestricted = true;
+                settings.SaveCommand.Command.Execute(null);
+                about = host.Open<AboutViewModel>(host.Shell.MainMenu.About);
+                Assert.StartsWith("Restricted", about.Restricted);
+                Assert.True(about.IsRestricted);
+                Assert.False(host.Shell.MainMenu.IsNotRestricted);
+            }
+        }
+    }
+}
