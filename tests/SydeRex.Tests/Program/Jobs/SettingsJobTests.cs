@@ -72,8 +72,10 @@ namespace SydeRex.Tests.Program.Jobs
                 Assert.Equal(0, Batches("North"));
                 using (var ctx = DbAdapter.GetNewAdapter()) Assert.Equal("Default", ctx.Configurations.Find(0L).name);
 
-                // Kept: read back from the saved settings by a new settings page.
-                UserSettings.Default.Reload();
+                // Kept: in the saved settings file and on a new settings page.
+                var saved = new UserSettings();
+                Assert.Equal(new object[] { "surveyor", "secret", false, "http://127.0.0.1", "8080", "proxyuser", "proxypass" },
+                    new object[] { saved.RemoteUsername, saved.RemotePassword, saved.ProxyAuto, saved.ProxyDomain, saved.ProxyPort, saved.ProxyUsername, saved.ProxyPassword });
                 var again = host.Open<SettingsViewModel>(host.Shell.MainMenu.Settings);
                 Assert.Equal(new object[] { other, "surveyor", "secret", false, true, "http://127.0.0.1", "8080", "proxyuser", "proxypass" },
                     new object[] { again.DBPath, again.Username, again.Password, again.AutoProxy, again.ProxyEdit, again.ProxyDomain, again.ProxyPort, again.ProxyUsername, again.ProxyPassword });
@@ -112,6 +114,7 @@ namespace SydeRex.Tests.Program.Jobs
             using (new DeviceSide())
             using (var host = new ShellHost())
             {
+                UserSettings.Default.IsRestricted = false;
                 var about = host.Open<AboutViewModel>(host.Shell.MainMenu.About);
                 Assert.Equal(typeof(AboutViewModel).Assembly.GetName().Version.ToString(), about.VersionNumber);
                 Assert.Equal("1.0", about.DatabaseVersion);
