@@ -274,7 +274,12 @@ namespace DeviceSimulator
                     return OK;
                 case "SCRIPTLOAD":
                     int number;
-                    if (values == null) return PARAM_OMITTED;
+                    if (values == null)
+                    {
+                        // The query lists the held scripts, one line each, their CRs shown as spaces.
+                        foreach (var s in m_Scripts.OrderBy(s => s.Key)) Add(reply, "SCRIPT " + s.Key, s.Value.Replace('\r', ' ').Trim());
+                        return OK;
+                    }
                     if (!int.TryParse(values[0], out number)) return PARAM_BAD;
                     byte[] script = m_RequestBuffer();
                     if (script.Length == 0) return TERMINAL_TIMEOUT;

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using SydeRex.Tests.Program.Support;
+using Valmebex.Phocus.PhocusCore.Commands;
+using Valmebex.Phocus.PhocusCore.Commands.Configuration;
+using Valmebex.SydeRex.Application;
+using Valmebex.SydeRex.Application.ViewModels;
+using Xunit;
+
+namespace SydeRex.Tests.Program.Jobs
+{
+    // Jobs 6-8 of issue 12: program the comms device, load its configuration back, program loggers and a HyQ device.
+    [Collection("DataFolder")]
+    public class ProgramJobTests
+    {
+        static readonly DateTime Epoch1 = DateTime.Today.AddHours(5).AddMinutes(45), FirstTx = DateTime.Today.AddDays(10);
+
+        // The editor as the user leaves it: three epochs from 05:45 and the modem settings.
+        static ProgramCommsViewModel Editor()
+        {
+            var vm = new ProgramCommsViewModel(new SynchronizationContext());
+            vm.Epoch1StartDate = Epoch1;
+            var m = vm.ModemVM;
+            m.HostNumber = "07700900123"; m.AlarmNumber = "07700900456"; m.CommissionNumber = "01632960001";
+            m.Frequency = 98.5; m.ModemRetryCount = 4; m.ModemRetryDelay = 15; m.ModemEveryChecked = false; m.ReportPeriod = 14;
+            m.CommissionDelay = 3; m.FirstTransmission = FirstTx;
+            return vm;
+        }
+
+        static void Program(ProgramViewModel vm)
+        {
+            vm.ProgramCommand.Command.Execute(null);
+            DeviceSide.Wait(() => vm.DisplayCommsStatus, "programming to end", 300000);
+            Assert.True(vm.CommsProgramSuccess, vm.ProgramStatusMessage);
+        }
+
+        // What the stand-in holds, asked with the program's own query of the command.
+        static Dictionary<string, string> Query(PhocusCommand command)
+        {
+            var r = Device.Manager.ConnectedDevices.First().QueryCommand(command);
+            Assert.True(r.Success, command + " " + r.result_line);
+            return r.ResultData;
+        }
+
+        static string[] Values(Dictionary<string, string> d, params string[] keys) => keys.Select(k => d[k]).ToArray();
+
+        [Fact]
+        public void ProgramCommsDeviceWithScheduleModemAndScripts()
+        {
+            using (new DeviceSide())
+                Assert.False(new ProgramCommsViewModel(null).PreNavigate());
+            using (new DeviceSide("program.txt"))
+            {
+                var vm = Editor();
+                Assert.True(vm.PreNavigate());
+                Program(vm);
+                Assert.Equal(new[] { "5", "45", "6", "45", "7", "45" }, Values(Query(new ConfigSchedule("/")),
+                    "EPOCH 1 HOURS", "EPOCH 1 MINUTES", "EPOCH 2 HOURS", "EPOCH 2 MINUTES", "EPOCH 3 HOURS", "EPOCH 3 MINUTES"));
+                Assert.Equal("M05H45", Query(new CFGMisc("/"))["NAME"]);
+                Assert.Equal("985", Query(new CFGCor("/"))["FM FREQ"]);
+                Assert.Equal("3", Query(new CommsConfig("/"))["COMMISSIONING DELAY"]);
+                Assert.Equal(new[] { "07700900123", "07700900456", "01632960001", FirstTx.ToString("dd'/'MM'/'yy"), "HTTP" },
+                    Values(Query(new CFGMDM("/")), "HOST NUMBER", "ALARM NUMBER", "COMM NUMBER", "TX START DATE", "TX FLAGS"));
+                Assert.Equal(new[] { "M", "14" }, Values(Query(new CFGMDMSCH("/")), "REPORT TYPE", "PERIOD"));
+                Assert.Equal(new[] { "4", "15" }, Values(Query(new CFGMDMRetry("/")), "RETRIES", "DELAY MINS"));
+                Assert.Equal("80", Query(new CFGHTTP("/"))["HTTP PORT"]);
+                var rtc = new RTC("/");
+                Query(rtc);
+                Assert.InRange(rtc.DeviceDateTime.Value, DateTime.Now.AddMinutes(-2), DateTime.Now.AddMinutes(1));
+                var scripts = Query(new ScriptLoad("/"));
+                Assert.Equal(new[] { Valmebex.SydeRex.Properties.Resources.Pre_reg, Valmebex.SydeRex.Properties.Resources.Post_reg,
+                    Valmebex.SydeRex.Properties.Resources.Shutdown }.Select(s => s.Replace('\r', ' ').Trim()),
+                    Values(scripts, "SCRIPT 1", "SCRIPT 2", "SCRIPT 3"));
+            }
+        }
+    }
+}
