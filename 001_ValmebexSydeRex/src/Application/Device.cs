@@ -2052,7 +2052,7 @@ namespace Valmebex.SydeRex.Application
                 config.BroadcastConfiguration.host_phone = mdmResult.ResultData["HOST NUMBER"];
                 config.BroadcastConfiguration.commission_number = mdmResult.ResultData["COMM NUMBER"];
                 config.BroadcastConfiguration.commission_delay = int.Parse(comsResult.ResultData["COMMISSIONING DELAY"].Split(' ').First());
-                config.BroadcastConfiguration.first_transmission = DateTime.ParseExact(mdmResult.ResultData["TX START DATE"], "dd/MM/yy", System.Globalization.CultureInfo.CurrentCulture);
+                config.BroadcastConfiguration.first_transmission = DateTime.ParseExact(mdmResult.ResultData["TX START DATE"], "dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture);
                 config.BroadcastConfiguration.http_checked = mdmResult.ResultData["TX FLAGS"].Contains("HTTP");
 
                 try

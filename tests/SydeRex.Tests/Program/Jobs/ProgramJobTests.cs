@@ -26,7 +26,7 @@ namespace SydeRex.Tests.Program.Jobs
             var m = vm.ModemVM;
             m.HostNumber = "07700900123"; m.AlarmNumber = "07700900456"; m.CommissionNumber = "01632960001";
             m.Frequency = 98.5; m.ModemRetryCount = 4; m.ModemRetryDelay = 15; m.ModemEveryChecked = false; m.ReportPeriod = 14;
-            m.CommissionDelay = 3; m.FirstTransmission = FirstTx;
+            m.CommissionDelay = 3; m.FirstTransmission = FirstTx; m.Port = "8080";
             return vm;
         }
 
@@ -66,7 +66,7 @@ namespace SydeRex.Tests.Program.Jobs
                     Values(Query(new CFGMDM("/")), "HOST NUMBER", "ALARM NUMBER", "COMM NUMBER", "TX START DATE", "TX FLAGS"));
                 Assert.Equal(new[] { "M", "14" }, Values(Query(new CFGMDMSCH("/")), "REPORT TYPE", "PERIOD"));
                 Assert.Equal(new[] { "4", "15" }, Values(Query(new CFGMDMRetry("/")), "RETRIES", "DELAY MINS"));
-                Assert.Equal("80", Query(new CFGHTTP("/"))["HTTP PORT"]);
+                Assert.Equal("8080", Query(new CFGHTTP("/"))["HTTP PORT"]);
                 var rtc = new RTC("/");
                 Query(rtc);
                 Assert.InRange(rtc.DeviceDateTime.Value, DateTime.Now.AddMinutes(-2), DateTime.Now.AddMinutes(1));
@@ -74,6 +74,36 @@ namespace SydeRex.Tests.Program.Jobs
                 Assert.Equal(new[] { Valmebex.SydeRex.Properties.Resources.Pre_reg, Valmebex.SydeRex.Properties.Resources.Post_reg,
                     Valmebex.SydeRex.Properties.Resources.Shutdown }.Select(s => s.Replace('\r', ' ').Trim()),
                     Values(scripts, "SCRIPT 1", "SCRIPT 2", "SCRIPT 3"));
+            }
+        }
+
+        // Loaded under cultures whose dates are not `dd/MM/yy` with `/` (Mono takes `/` for any separator; the Thai
+        // calendar counts other years).
+        [Fact]
+        public void LoadConfigurationBackIntoTheEditor()
+        {
+            using (new DeviceSide("program.txt"))
+            {
+                Program(Editor());
+                var vm = new ProgramCommsViewModel(new SynchronizationContext());
+                var culture = Thread.CurrentThread.CurrentCulture;
+                try
+                {
+                    foreach (var name in new[] { "de-DE", "th-TH" })
+                    {
+                        Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
+                        vm.LoadCommand.Command.Execute(null);
+                        Assert.False(vm.DisplayReadBackError, name);
+                        Assert.Equal(FirstTx, Device.ReadDeviceConfig().BroadcastConfiguration.first_transmission);
+                    }
+                }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
+                Assert.Equal("M05H45", vm.ConfigName);
+                Assert.Equal(new[] { Epoch1, Epoch1.AddHours(1), Epoch1.AddHours(2) }, new[] { vm.Epoch1StartDate, vm.Epoch2StartDate, vm.Epoch3StartDate });
+                Assert.Equal(new[] { 17, 18, 19 }, new[] { vm.Epoch1Threshold, vm.Epoch2Threshold, vm.Epoch3Threshold });
+                var m = vm.ModemVM;
+                Assert.Equal(new object[] { "07700900123", "01632960001", 98.5, 3, true },
+                    new object[] { m.HostNumber, m.CommissionNumber, m.Frequency, m.CommissionDelay, m.ModemEnabled });
             }
         }
     }
