@@ -8,7 +8,10 @@ using Valmebex.Phocus.PhocusCore.Commands;
 using Valmebex.Phocus.PhocusCore.Commands.Configuration;
 using Valmebex.SydeRex.Application;
 using Valmebex.SydeRex.Application.ViewModels;
+using Valmebex.SydeRex.Foundation;
+using Valmebex.Data;
 using Xunit;
+using Res = Valmebex.SydeRex.Properties.Resources;
 
 namespace SydeRex.Tests.Program.Jobs
 {
@@ -18,7 +21,8 @@ namespace SydeRex.Tests.Program.Jobs
     {
         static readonly DateTime Epoch1 = DateTime.Today.AddHours(5).AddMinutes(45), FirstTx = DateTime.Today.AddDays(10);
 
-        // The editor as the user leaves it: three epochs from 05:45 and the modem settings.
+        // The editor as the user leaves it: three epochs from 05:45 and the modem settings. The port is typed: Mono's
+        // settings provider saves settings never read as empty, so ModemPort may be "" once anything saved the settings.
         static ProgramCommsViewModel Editor()
         {
             var vm = new ProgramCommsViewModel(new SynchronizationContext());
@@ -35,6 +39,7 @@ namespace SydeRex.Tests.Program.Jobs
             vm.ProgramCommand.Command.Execute(null);
             DeviceSide.Wait(() => vm.DisplayCommsStatus, "programming to end", 300000);
             Assert.True(vm.CommsProgramSuccess, vm.ProgramStatusMessage);
+            Assert.Equal(Res.sCommsDevice_Label + " - " + Res.sConfigProgrammingSuccess + Environment.NewLine, vm.ProgramStatusMessage);
         }
 
         // What the stand-in holds, asked with the program's own query of the command.
@@ -71,8 +76,7 @@ namespace SydeRex.Tests.Program.Jobs
                 Query(rtc);
                 Assert.InRange(rtc.DeviceDateTime.Value, DateTime.Now.AddMinutes(-2), DateTime.Now.AddMinutes(1));
                 var scripts = Query(new ScriptLoad("/"));
-                Assert.Equal(new[] { Valmebex.SydeRex.Properties.Resources.Pre_reg, Valmebex.SydeRex.Properties.Resources.Post_reg,
-                    Valmebex.SydeRex.Properties.Resources.Shutdown }.Select(s => s.Replace('\r', ' ').Trim()),
+                Assert.Equal(new[] { Res.Pre_reg, Res.Post_reg, Res.Shutdown }.Select(s => s.Replace('\r', ' ').Trim()),
                     Values(scripts, "SCRIPT 1", "SCRIPT 2", "SCRIPT 3"));
             }
         }
@@ -104,6 +108,38 @@ namespace SydeRex.Tests.Program.Jobs
                 var m = vm.ModemVM;
                 Assert.Equal(new object[] { "07700900123", "01632960001", 98.5, 3, true },
                     new object[] { m.HostNumber, m.CommissionNumber, m.Frequency, m.CommissionDelay, m.ModemEnabled });
+            }
+        }
+
+        // The comms device programmed, then its HyQ part, then the loggers in range take its clock and configuration;
+        // one logger out of range is reported.
+        [Fact]
+        public void ProgramLoggersOverRadioAndConfigureHyQ()
+        {
+            using (new DeviceSide("program.txt"))
+            {
+                Program(Editor());
+                var vm = Editor();
+                vm.ModemVM.DomainName = "hyq.example.org";
+                vm.ModemVM.Path = "/noise";
+                var r = new RoutineResult();
+                Assert.True(Device.ConfigureHyQ(vm.SaveConfig(), ref r));
+                Assert.False(r.HasMessages);
+                Assert.Equal(new[] { "hyq.example.org", "/noise", "8080" },
+                    Values(Query(new CFGHTTPHYQ("/")), "HTTP DOMAIN", "HTTP PATH", "HTTP PORT"));
+
+                r = new RoutineResult();
+                Assert.False(((IPhocusRoutine)new LocalRoutine()).ProgramLoggers(new List<int> { 0x1A2B3C, 0x1A2B3D, 0x1A2B3E }, ref r));
+                Assert.Equal(new[] { "1A2B3E" }, r.Messages.Keys);
+                Assert.Equal(new[] { "1", "1", "1" }, new[] { Query(new CHG(0))["CHG"], Query(new AutoWake(false))["AUTOWAKE"], Query(new Mode())["MODE"] });
+                foreach (int serial in new[] { 0x1A2B3C, 0x1A2B3D })
+                {
+                    Device.Manager.ConnectedDevices.First().SendCommand(new Target(serial));
+                    Assert.Equal(new[] { "M05H45", "05:45", "07:45" }, Values(Query(new ConfigCommand("")), "NAME", "EPOCH 1", "EPOCH 3"));
+                    var rtc = new RTC("");
+                    Query(rtc);
+                    Assert.InRange(rtc.DeviceDateTime.Value, DateTime.Now.AddMinutes(-2), DateTime.Now.AddMinutes(1));
+                }
             }
         }
     }
