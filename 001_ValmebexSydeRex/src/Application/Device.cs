@@ -268,6 +268,7 @@ namespace Valmebex.SydeRex.Application
         public static RoutineResult ReadBack(List<int> loggerSerials, bool ReadBackSound = false)
         {
             m_IsRunningReadback = true;
+            ReadBackResultsCode = ResultCodes.LOG_END_DATA;
 
             var result = new RoutineResult();
 
@@ -468,7 +469,6 @@ namespace Valmebex.SydeRex.Application
                 if (result.Success)
                 {
                     var comResult = new CommsResult();
-                    ReadBackResultsCode = ResultCodes.LOG_NEW_DATA;
 
                     do
                     {
@@ -480,11 +480,11 @@ namespace Valmebex.SydeRex.Application
                         {
                             // Device returns this code then all data have been read back
                             case ResultCodes.LOG_END_DATA:
-                                ReadBackResultsCode = comResult.result_code;
                                 break;
 
                             // While there are still files to be send, the device returns LOG_NEW_DATA code
                             case ResultCodes.LOG_NEW_DATA:
+                                ReadBackResultsCode = comResult.result_code;
                                 break;
 
                             // when error, back off
