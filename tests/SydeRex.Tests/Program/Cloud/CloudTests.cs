@@ -13,6 +13,7 @@ using Valmebex.SydeRex.Foundation;
 using Valmebex.SydeRex.PhocusServiceClient;
 using Valmebex.SydeRex.Properties;
 using Valmebex.SydeRex.SydeRexDatabase;
+using SydeRex.Tests.Program.Support;
 using Xunit;
 
 namespace SydeRex.Tests.Program.Cloud
@@ -95,7 +96,7 @@ namespace SydeRex.Tests.Program.Cloud
             using (var db = DbAdapter.GetNewAdapter()) return !db.Loggers.Any();
         }
 
-        [Fact]
+        [DatabaseFact]
         public void UploadCommandAndDeletePromptUploadTheLoggersThenEmptyTheDatabase()
         {
             NewDataFolder();
@@ -116,7 +117,7 @@ namespace SydeRex.Tests.Program.Cloud
             GC.KeepAlive(toasts);
         }
 
-        [Fact]
+        [DatabaseFact]
         public void UploadThatIsRefusedOrFailsDeletesNothing()
         {
             NewDataFolder();
@@ -142,7 +143,7 @@ namespace SydeRex.Tests.Program.Cloud
             using (var db = DbAdapter.GetNewAdapter()) Assert.Equal(2, db.Loggers.Count());
         }
 
-        [Fact]
+        [DatabaseFact]
         public void DownloadBySerialAndByDatesFillsAnEmptyDatabase()
         {
             // What the service holds for the reader: a logger with two epochs in March and one in May, one with May only.
@@ -196,7 +197,7 @@ namespace SydeRex.Tests.Program.Cloud
             Assert.True(DatabaseEmpty());
         }
 
-        [Fact]
+        [DatabaseFact]
         public void ProgramUploadsTheConfigurationForEachSerial()
         {
             NewDataFolder();

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using GeneralSettings;
 using Valmebex.SydeRex.SydeRexDatabase;
+using SydeRex.Tests.Program.Support;
 using Xunit;
 
 namespace SydeRex.Tests.Program.Database
@@ -40,7 +41,7 @@ namespace SydeRex.Tests.Program.Database
             }
         }
 
-        [Fact]
+        [DatabaseFact]
         public void NewFolderGetsTheDatabaseWithItsSeedRows()
         {
             var folder = NewDataFolder();
@@ -59,7 +60,7 @@ namespace SydeRex.Tests.Program.Database
             Assert.True(DbAdapter.IsDatabaseUpdateRequired(folder + "-other"));
         }
 
-        [Fact]
+        [DatabaseFact]
         public void LoggerWithEpochsAndHistogramIsReadBack()
         {
             NewDataFolder();
@@ -80,7 +81,7 @@ namespace SydeRex.Tests.Program.Database
             }
         }
 
-        [Fact]
+        [DatabaseFact]
         public void SetDataPathGivesThatFoldersDatabase()
         {
             var first = NewDataFolder();
@@ -95,7 +96,7 @@ namespace SydeRex.Tests.Program.Database
                 Assert.Equal(7, db.Loggers.Single().serial);
         }
 
-        [Fact]
+        [DatabaseFact]
         public void DeletingALoggerDeletesItsDataAndNamelessConfigurationsCanGo()
         {
             NewDataFolder();

@@ -50,7 +50,7 @@ namespace SydeRex.Tests.Program.Jobs
             return (ReadbackCommsViewModel)shell.CurrentPage;
         }
 
-        [Fact]
+        [DatabaseFact]
         public void ReadbackScreenShowsTheDeviceAndTheBatchesAndLoggersOfTheDatabase()
         {
             using (new DeviceSide("device.txt"))
@@ -63,7 +63,7 @@ namespace SydeRex.Tests.Program.Jobs
             }
         }
 
-        [Fact]
+        [DatabaseFact]
         public void AnOldDeviceGetsTheUpgradeToast()
         {
             using (new DeviceSide("batches-old.txt"))
@@ -75,7 +75,7 @@ namespace SydeRex.Tests.Program.Jobs
             }
         }
 
-        [Fact]
+        [DatabaseFact]
         public void ScanListsTheLoggersInRangeAndAddsTheUnknownOnesToTheDatabase()
         {
             using (new DeviceSide("device.txt"))
@@ -92,7 +92,7 @@ namespace SydeRex.Tests.Program.Jobs
             }
         }
 
-        [Fact]
+        [DatabaseFact]
         public void BatchesAreCreatedFilledSavedAndShownAgainWhenReselected()
         {
             using (new DeviceSide())

@@ -52,7 +52,7 @@ namespace SydeRex.Tests.Program.Jobs
 
         static string[] Values(Dictionary<string, string> d, params string[] keys) => keys.Select(k => d[k]).ToArray();
 
-        [Fact]
+        [DatabaseFact]
         public void ProgramCommsDeviceWithScheduleModemAndScripts()
         {
             using (new DeviceSide())
@@ -83,7 +83,7 @@ namespace SydeRex.Tests.Program.Jobs
 
         // Loaded under cultures whose dates are not `dd/MM/yy` with `/` (Mono takes `/` for any separator; the Thai
         // calendar counts other years).
-        [Fact]
+        [DatabaseFact]
         public void LoadConfigurationBackIntoTheEditor()
         {
             using (new DeviceSide("program.txt"))
@@ -113,7 +113,7 @@ namespace SydeRex.Tests.Program.Jobs
 
         // The comms device programmed, then its HyQ part, then the loggers in range take its clock and configuration;
         // one logger out of range is reported.
-        [Fact]
+        [DatabaseFact]
         public void ProgramLoggersOverRadioAndConfigureHyQ()
         {
             using (new DeviceSide("program.txt"))

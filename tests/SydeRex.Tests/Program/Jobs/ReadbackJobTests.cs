@@ -80,7 +80,7 @@ namespace SydeRex.Tests.Program.Jobs
             Assert.Equal(new long[] { 44 + 1000 * 2, 44 + 500 * 2 }, Wavs(side, B).Select(f => new FileInfo(f).Length));
         }
 
-        [Fact]
+        [DatabaseFact]
         public void ReadBackOfABatchFillsTheDatabaseAndDataFolderSetsTheDeviceAndOffersUpload()
         {
             using (var side = new DeviceSide("readback.txt"))
@@ -100,7 +100,7 @@ namespace SydeRex.Tests.Program.Jobs
             }
         }
 
-        [Fact]
+        [DatabaseFact]
         public void CancelStopsTheReadbackAndALoggerOutOfRangeIsReported()
         {
             using (var side = new DeviceSide("readback.txt"))
@@ -120,7 +120,7 @@ namespace SydeRex.Tests.Program.Jobs
             }
         }
 
-        [Fact]
+        [DatabaseFact]
         public void ADeviceWithNothingStoredGivesNoData()
         {
             using (new DeviceSide("readback-empty.txt"))
@@ -132,7 +132,7 @@ namespace SydeRex.Tests.Program.Jobs
             }
         }
 
-        [Fact]
+        [DatabaseFact]
         public void PluggingInTheDeviceReadsItBack()
         {
             using (var side = new DeviceSide("readback.txt"))

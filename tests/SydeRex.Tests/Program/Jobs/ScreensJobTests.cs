@@ -16,7 +16,7 @@ namespace SydeRex.Tests.Program.Jobs
 
         static string Days(DriveByViewModel d) => string.Concat(d.DriveByDays.Values);
 
-        [Fact]
+        [DatabaseFact]
         public void DriveByOfTheDefaultConfigurationAndOfAnOwnScheduleGivesTimesAndDayMask()
         {
             using (new DeviceSide())
@@ -75,7 +75,7 @@ namespace SydeRex.Tests.Program.Jobs
 
         // CommentView (WPF) saves each edit into the comment its CommentViewModel names by logger and time; the view
         // cannot run here, so its lookup and save run on what the view model carries.
-        [Fact]
+        [DatabaseFact]
         public void ACommentOnARecordingIsFoundByLoggerAndTimeAndKept()
         {
             using (new DeviceSide())
@@ -106,7 +106,7 @@ namespace SydeRex.Tests.Program.Jobs
             }
         }
 
-        [Fact]
+        [DatabaseFact]
         public void ADialogRunsTheChosenCommandAndCloses()
         {
             using (var host = new ShellHost())

@@ -52,7 +52,7 @@ namespace SydeRex.Tests.Program.Jobs
             using (var ctx = DbAdapter.GetNewAdapter()) return ctx.BatchDetails.Count(b => b.description == description);
         }
 
-        [Fact]
+        [DatabaseFact]
         public void SaveTakesANewDataFolderForTheDatabaseAndKeepsProxyAndCredentials()
         {
             using (var side = new DeviceSide())
@@ -88,7 +88,7 @@ namespace SydeRex.Tests.Program.Jobs
             }
         }
 
-        [Fact]
+        [DatabaseFact]
         public void RestoreGivesBackTheDefaultPathAndAReadbackLocksTheFolder()
         {
             using (new DeviceSide())
@@ -108,7 +108,7 @@ namespace SydeRex.Tests.Program.Jobs
             }
         }
 
-        [Fact]
+        [DatabaseFact]
         public void AboutShowsTheVersionsAndTheRestrictedFlagSavedInSettings()
         {
             using (new DeviceSide())

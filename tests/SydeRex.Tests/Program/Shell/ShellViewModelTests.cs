@@ -8,6 +8,7 @@ using Valmebex.MVVM.Messaging;
 using Valmebex.SydeRex.Application;
 using Valmebex.SydeRex.Application.ViewModels;
 using Valmebex.SydeRex.SydeRexDatabase;
+using SydeRex.Tests.Program.Support;
 using Xunit;
 
 namespace SydeRex.Tests.Program.Shell
@@ -52,7 +53,7 @@ namespace SydeRex.Tests.Program.Shell
             throw new TimeoutException("the shell never showed a " + typeof(T).Name);
         }
 
-        [Fact]
+        [DatabaseFact]
         public void MainMenuSettingsAndAboutShowTheirPages()
         {
             m_Shell.MainMenu.Settings.Execute(null);
@@ -61,7 +62,7 @@ namespace SydeRex.Tests.Program.Shell
             Assert.Equal(DbAdapter.GetDatabaseVersion().ToString(), Shown<AboutViewModel>().DatabaseVersion);
         }
 
-        [Fact]
+        [DatabaseFact]
         public void KeepsTheToastAndTheDialogUntilItCloses()
         {
             var toast = new Toast { DisplayName = "Settings saved" };
