@@ -11,10 +11,14 @@ namespace Valmebex.SydeRex.SydeRexDatabase
         public const string FileName = "SydeRex.db";
         private const int SchemaVersion = 1;
 
+        // The folder whose schema was last checked: contexts opened on it need no check of their own.
+        private static string s_CheckedFolder;
+
         public static SydeRexEntities GetNewAdapter()
         {
             var folder = LocationSettings.GetCurrentPhocusDBPath();
-            IsDatabaseUpdateRequired(folder);
+            if (folder != s_CheckedFolder)
+                IsDatabaseUpdateRequired(folder);
             return new SydeRexEntities(Connection(folder));
         }
 
@@ -31,12 +35,13 @@ namespace Valmebex.SydeRex.SydeRexDatabase
             using (var connection = Connection(folder))
             {
                 connection.Open();
-                if (UserVersion(connection) >= SchemaVersion)
-                    return false;
-                using (var schema = new StreamReader(typeof(DbAdapter).Assembly.GetManifestResourceStream("Valmebex.SydeRex.SydeRexDatabase.Schema.sql")))
-                using (var command = new SQLiteCommand(schema.ReadToEnd(), connection))
-                    command.ExecuteNonQuery();
-                return true;
+                bool required = UserVersion(connection) < SchemaVersion;
+                if (required)
+                    using (var schema = new StreamReader(typeof(DbAdapter).Assembly.GetManifestResourceStream("Valmebex.SydeRex.SydeRexDatabase.Schema.sql")))
+                    using (var command = new SQLiteCommand(schema.ReadToEnd(), connection))
+                        command.ExecuteNonQuery();
+                s_CheckedFolder = folder;
+                return required;
             }
         }
 
