@@ -10,7 +10,7 @@ using Valmebex.SydeRex.SydeRexDatabase;
 namespace SydeRex.Tests.Program.Support
 {
     // The device side of a job test, started as the program meets it: a fresh data folder, a socat pty pair with the
-    // device stand-in (stubs/DeviceSimulator) on one end loaded from a data file under Program/Data, the USB stand-in
+    // device stand-in (stubs/DeviceSimulator) on one end loaded from a data file under Program/Data (device.txt is the stand-in's sample), the USB stand-in
     // naming the other end, and Device.Manager started on it. Without a data file only the data folder is made.
     public sealed class DeviceSide : IDisposable
     {
