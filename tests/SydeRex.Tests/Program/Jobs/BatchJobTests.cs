@@ -18,11 +18,6 @@ namespace SydeRex.Tests.Program.Jobs
         const long A = 0x102345, B = 0x102346, C = 0x102347;
         static readonly FieldInfo s_Page = typeof(ReadbackCommsViewModel).GetField("Page", BindingFlags.NonPublic | BindingFlags.Static);
 
-        class View : IShellView
-        {
-            public SynchronizationContext Context { get; } = new SynchronizationContext();
-            public void Close() { }
-        }
 
         // Each test starts as the program does, before the readback screen was ever made.
         public BatchJobTests() { s_Page.SetValue(null, null); }
@@ -43,7 +38,7 @@ namespace SydeRex.Tests.Program.Jobs
         // Opens the readback screen from the main menu and gives it with the toasts the shell shows.
         static ReadbackCommsViewModel OpenFromMenu(List<string> toasts)
         {
-            var shell = new ShellViewModel(new View());
+            var shell = new ShellHost().Shell;
             shell.PropertyChanged += (s, e) => { if (e.PropertyName == "Toast") lock (toasts) toasts.Add(shell.Toast.DisplayName); };
             shell.MainMenu.CommsDevice.Execute(null);
             DeviceSide.Wait(() => shell.CurrentPage is ReadbackCommsViewModel, "the readback screen");

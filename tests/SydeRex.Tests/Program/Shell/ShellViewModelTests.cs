@@ -17,11 +17,6 @@ namespace SydeRex.Tests.Program.Shell
     [Collection("DataFolder")]
     public class ShellViewModelTests
     {
-        class View : IShellView
-        {
-            public SynchronizationContext Context { get; } = new SynchronizationContext();
-            public void Close() { }
-        }
 
         readonly List<object> m_Seen = new List<object>();
         readonly ShellViewModel m_Shell;
@@ -31,7 +26,7 @@ namespace SydeRex.Tests.Program.Shell
         public ShellViewModelTests()
         {
             DbAdapter.SetDataPath(m_Folder);
-            m_Shell = new ShellViewModel(new View());
+            m_Shell = new ShellHost().Shell;
             m_Shell.PropertyChanged += (s, e) =>
             {
                 lock (m_Seen) m_Seen.Add(e.PropertyName == "CurrentPage" ? m_Shell.CurrentPage : e.PropertyName == "Toast" ? (object)m_Shell.Toast : m_Shell.Dialog);
