@@ -40,5 +40,14 @@ namespace SydeRex.Tests.Base
             Assert.True(Unit.TryConvertUnits(1m, UnitsEnum.CubicMetres, UnitsEnum.Litres, out decimal litres));
             Assert.Equal(1000m, litres);
         }
+
+        // Names come from the library's own resources (Language.resx).
+        [Fact]
+        public void UnitAndDataTypeNamesComeFromTheLibraryResources()
+        {
+            Assert.Equal("m", Unit.GetDescription(UnitsEnum.Metres));
+            Assert.Equal(UnitsEnum.LitresPerHour, Unit.Parse("lt./hour").Enum);
+            Assert.Equal("Dissolved Oxygen", new DataType(DataTypeEnum.DissolvedOxygen).Description);
+        }
     }
 }
