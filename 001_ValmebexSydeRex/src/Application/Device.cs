@@ -327,7 +327,7 @@ namespace Valmebex.SydeRex.Application
                                     conn.SaveChanges();
                                 }
 
-                                if (!existingLogger.Epoches.Any())
+                                if (!existingLogger.Epoches.Any(e => e.start_date_time == file.RecTime.Value))
                                 {
                                     existingLogger.Epoches.Add(new Valmebex.SydeRex.SydeRexDatabase.Epoch()
                                     {
@@ -341,7 +341,7 @@ namespace Valmebex.SydeRex.Application
                                     conn.SaveChanges();
                                 }
 
-                                var epoch = existingLogger.Epoches.FirstOrDefault();
+                                var epoch = existingLogger.Epoches.FirstOrDefault(e => e.start_date_time == file.RecTime.Value);
 
                                 s = existingLogger.SerialTitle;
 
@@ -1722,7 +1722,7 @@ namespace Valmebex.SydeRex.Application
         /// <returns></returns>
         public static IEnumerable<int> VisibleLoggers()
         {
-            IEnumerable<int> LoggersInRange = new HashSet<int>();
+            var LoggersInRange = new HashSet<int>();
 
             foreach (var connectedDevice in Valmebex.SydeRex.Application.Device.Manager.ConnectedDevices)
             {
@@ -1740,7 +1740,7 @@ namespace Valmebex.SydeRex.Application
 
                     if (result.Success)
                     {
-                        LoggersInRange = find.LoggersInRange;
+                        LoggersInRange.UnionWith(find.LoggersInRange);
                     }
 
                     connectedDevice.SendCommand(mode, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);

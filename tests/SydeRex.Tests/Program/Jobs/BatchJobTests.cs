@@ -15,7 +15,7 @@ namespace SydeRex.Tests.Program.Jobs
     [Collection("DataFolder")]
     public class BatchJobTests : IDisposable
     {
-        const long A = 0x102345, B = 0x102346, C = 0x102347;
+        const long A = 0x102345, B = 0x102346, C = 0x102347, D = 0x3A4001; // D: in range of a second device only
         static readonly FieldInfo s_Page = typeof(ReadbackCommsViewModel).GetField("Page", BindingFlags.NonPublic | BindingFlags.Static);
 
 
@@ -71,9 +71,9 @@ namespace SydeRex.Tests.Program.Jobs
         }
 
         [DatabaseFact]
-        public void ScanListsTheLoggersInRangeAndAddsTheUnknownOnesToTheDatabase()
+        public void ScanListsTheLoggersInRangeOfEachDeviceAndAddsTheUnknownOnesToTheDatabase()
         {
-            using (new DeviceSide("device.txt"))
+            using (new DeviceSide("device.txt", "scan-second.txt"))
             {
                 Seed(null, C, A);
                 var batches = ReadbackCommsViewModel.GetPage(new SynchronizationContext()).BatchContext;
@@ -81,9 +81,9 @@ namespace SydeRex.Tests.Program.Jobs
                 batches.DoTheToast += (s, busy) => done = !busy;
                 batches.ScanForLoggersCommand.Command.Execute(null);
                 DeviceSide.Wait(() => done, "the scan");
-                Assert.Equal(new[] { A, B, C }, Serials(batches.FoundLoggerCollection));
+                Assert.Equal(new[] { A, B, C, D }, Serials(batches.FoundLoggerCollection));
                 using (var context = DbAdapter.GetNewAdapter())
-                    Assert.Equal(new[] { A, B, C }, context.Loggers.Select(l => l.serial).OrderBy(s => s).ToArray());
+                    Assert.Equal(new[] { A, B, C, D }, context.Loggers.Select(l => l.serial).OrderBy(s => s).ToArray());
             }
         }
 

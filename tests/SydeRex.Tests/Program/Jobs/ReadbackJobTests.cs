@@ -100,6 +100,24 @@ namespace SydeRex.Tests.Program.Jobs
             }
         }
 
+        // Each recording goes to the logger's epoch at its own time, with a noise and a radio file of its own.
+        [DatabaseFact]
+        public void EachRecordingGoesToTheEpochOfItsTime()
+        {
+            using (new DeviceSide("readback-two-days.txt"))
+            {
+                var page = ReadBack(new ReadbackCommsViewModel(new SynchronizationContext()));
+                Assert.Equal(new[] { Resources.sReadbackSuccess }, page.FailedMessageList);
+                DeviceSide.Wait(() => Count(db => db.Epoches.Count(e => e.cnv > 0)) == 3, "the saves");
+                using (var db = DbAdapter.GetNewAdapter())
+                {
+                    var epochs = db.Epoches.OrderBy(e => e.start_date_time).ToList();
+                    Assert.Equal(new long[] { 44 + 500 * 2, 44 + 1200 * 2, 0 }, epochs.Select(e => e.sound_file == null ? 0 : new FileInfo(e.sound_file).Length));
+                    Assert.Equal(new long[] { 44 + 300 * 2, 44 + 400 * 2 }, epochs.Take(2).Select(e => new FileInfo(e.radio_sound_file).Length));
+                }
+            }
+        }
+
         [DatabaseFact]
         public void CancelStopsTheReadbackAndALoggerOutOfRangeIsReported()
         {
