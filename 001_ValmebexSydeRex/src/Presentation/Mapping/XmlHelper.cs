@@ -60,9 +60,9 @@ public class XmlHelper {
 		/// <param name="_value"></param>
 		public void SaveItem(XmlElement e, string name, Point _value)
 		{
-            // The coordinates are formatted with the current culture, and GetItemPoint reads them
-            // with int.Parse, so only whole-number coordinates read back.
-            string s = string.Format("{0},{1}", _value.X, _value.Y);
+            // The coordinates are formatted with the invariant culture, which GetItemPoint reads
+            // them back with, so fractions keep '.' and never add a comma.
+            string s = string.Format(CultureInfo.InvariantCulture, "{0},{1}", _value.X, _value.Y);
 			SaveItem(e, name, s);
 		}
 
@@ -73,7 +73,7 @@ public class XmlHelper {
             foreach (Point p in points)
             {
                 // Every point ends with '|', so two points give "1,2|3,4|".
-                builder.Append(string.Format("{0},{1}|", p.X, p.Y));
+                builder.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1}|", p.X, p.Y));
             }
             SaveItem(e, name, builder.ToString());
         }
@@ -140,9 +140,9 @@ public class XmlHelper {
 		/// <param name="_value"></param>
 		public void SaveItem(XmlElement e, string name, string _value)
 		{
-            // The value is assigned as InnerXml, so it is parsed as markup; '&' is escaped first
-            // so that it is stored as text.
-            _value = _value.Replace("&", "&amp;");    // XML &amp; encoding
+            // The value is assigned as InnerXml, so it is parsed as markup; '&', '<' and '>' are
+            // escaped first so that they are stored as text.
+            _value = _value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");    // XML &amp; encoding
 			XmlNode element = m_Doc.CreateNode(XmlNodeType.Element, name, null);
 			element.InnerXml = _value;
 			e.AppendChild(element);
@@ -157,9 +157,9 @@ public class XmlHelper {
         /// <param name="_value"></param>
         public void SaveItem(XmlElement e, string name, System.Windows.Size _value)
         {
-            // Width and height use the current culture, and GetItemSize reads them back with
-            // int.Parse after trimming each part.
-            SaveItem(e,name, string.Format("{0},{1}",_value.Width.ToString(), _value.Height.ToString()));
+            // Width and height use the invariant culture, and GetItemSize reads them back with it
+            // after trimming each part.
+            SaveItem(e,name, string.Format("{0},{1}",_value.Width.ToString(CultureInfo.InvariantCulture), _value.Height.ToString(CultureInfo.InvariantCulture)));
         }
 
 		/// <summary>
@@ -287,8 +287,8 @@ public class XmlHelper {
 		private string GetDate(DateTime dt)
 		{
             // Writes the day first and uses a 24-hour clock, the order that the string overload
-            // reads back.
-            return dt.ToString("dd/MM/yyyy HH:mm:ss");
+            // reads back; the invariant culture keeps the '/' and ':' separators it splits on.
+            return dt.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
@@ -325,7 +325,7 @@ public class XmlHelper {
                 // ignored.
                 if (size.Length > 1) // make sure the value is split correctly
                 {
-                    return new Size(int.Parse(size[0].Trim()), int.Parse(size[1].Trim()));
+                    return new Size(double.Parse(size[0].Trim(), CultureInfo.InvariantCulture), double.Parse(size[1].Trim(), CultureInfo.InvariantCulture));
                 }
             }
             return default_;
@@ -347,7 +347,7 @@ public class XmlHelper {
 				string[] values = _value.Split(',');
 				if (values.Length >= 2)
 				{
-					Point p = new Point(int.Parse(values[0]), int.Parse(values[1]));
+					Point p = new Point(double.Parse(values[0], CultureInfo.InvariantCulture), double.Parse(values[1], CultureInfo.InvariantCulture));
 					return p;
 				}
 			}
@@ -386,7 +386,7 @@ public class XmlHelper {
                         // after the final '|'.
                         if (_value_str_.Length == 2)
                         {
-                            Point p = new Point(int.Parse(_value_str_[0]), int.Parse(_value_str_[1]));
+                            Point p = new Point(double.Parse(_value_str_[0], CultureInfo.InvariantCulture), double.Parse(_value_str_[1], CultureInfo.InvariantCulture));
                             _p_.Add(p);
                         }
                     }
@@ -428,7 +428,7 @@ public class XmlHelper {
 			XmlElement element = GetElement(e, name);
 			if (element != null)
 			{
-				_value = element.InnerXml;
+				_value = element.InnerText;
 			}
 		}
 

@@ -1,0 +1,90 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Xml;
+using Valmebex.SydeRex.Presentation.Mapping;
+using Xunit;
+
+namespace SydeRex.Tests.Program.Mapping
+{
+    // Values saved by XmlHelper and GeoLocation read back as they were, also under a culture with ',' as decimal mark.
+    public class MappingTests
+    {
+        static void InGerman(Action action)
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                action();
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        static XmlElement Root(XmlDocument doc)
+        {
+            return new XmlHelper(doc).AddElement(null, "root");
+        }
+
+        [Fact]
+        public void StringsWithMarkupCharactersRoundTrip()
+        {
+            var doc = new XmlDocument();
+            var xml = new XmlHelper(doc);
+            xml.SaveItem(Root(doc), "site", "Mill <B> & Sons");
+            Assert.Equal("Mill <B> & Sons", xml.GetItemString(doc.DocumentElement, "site"));
+        }
+
+        [Fact]
+        public void DatesRoundTripUnderADotDateSeparator()
+        {
+            InGerman(() =>
+            {
+                var doc = new XmlDocument();
+                var xml = new XmlHelper(doc);
+                var date = new DateTime(2024, 3, 5, 14, 30, 15);
+                xml.SaveItem(Root(doc), "when", date);
+                Assert.Equal(date, xml.GetItemDateTime(doc.DocumentElement, "when"));
+            });
+        }
+
+        [Fact]
+        public void FractionalPointsRoundTrip()
+        {
+            InGerman(() =>
+            {
+                var doc = new XmlDocument();
+                var xml = new XmlHelper(doc);
+                xml.SaveItem(Root(doc), "p", new Point(1.5, -2.25));
+                Assert.Equal(new Point(1.5, -2.25), xml.GetItemPoint(doc.DocumentElement, "p"));
+            });
+        }
+
+        [Fact]
+        public void FractionalPointListsRoundTrip()
+        {
+            InGerman(() =>
+            {
+                var doc = new XmlDocument();
+                var xml = new XmlHelper(doc);
+                var points = new[] { new Point(1, 2), new Point(3.5, 4.75) };
+                xml.SaveItem(Root(doc), "ps", points);
+                Assert.Equal(points, xml.GetItemPoints(doc.DocumentElement, "ps").ToArray());
+            });
+        }
+
+        [Fact]
+        public void FractionalSizesRoundTrip()
+        {
+            InGerman(() =>
+            {
+                var doc = new XmlDocument();
+                var xml = new XmlHelper(doc);
+                xml.SaveItem(Root(doc), "s", new Size(10.5, 20.25));
+                Assert.Equal(new Size(10.5, 20.25), xml.GetItemSize(doc.DocumentElement, "s", Size.Empty));
+            });
+        }
+    }
+}
