@@ -1,5 +1,5 @@
 /*
- * Holds a latitude and longitude with an IsValid flag that only the constructors set, and a Wrap
+ * Holds a latitude and longitude with an IsValid flag that the constructors and Load set, and a Wrap
  * setting that decides whether the property setters fold out-of-range values back or throw. Values
  * set through the properties get those range rules; the constructors and Load write the fields
  * directly, without them. Save writes both coordinates as invariant-culture text in child elements
@@ -42,10 +42,10 @@ namespace Valmebex.SydeRex.Presentation.Mapping
 
             if (!(String.IsNullOrEmpty(latitude) || String.IsNullOrEmpty(longitude)))
             {
-                // Both values are first tried with the invariant culture and any number style; if
-                // either fails, both are parsed again with the current culture.
-                if ((Double.TryParse(latitude, NumberStyles.Any, CultureInfo.InvariantCulture, out _latitude) &&
-                     Double.TryParse(longitude, NumberStyles.Any, CultureInfo.InvariantCulture, out _longitude)) ||
+                // Both values are first tried with the invariant culture, without thousands
+                // separators; if either fails, both are parsed again with the current culture.
+                if ((Double.TryParse(latitude, NumberStyles.Float, CultureInfo.InvariantCulture, out _latitude) &&
+                     Double.TryParse(longitude, NumberStyles.Float, CultureInfo.InvariantCulture, out _longitude)) ||
                     (Double.TryParse(latitude, out _latitude) && Double.TryParse(longitude, out _longitude)))
                 {
                     if (zeroIsInvalid)
@@ -97,9 +97,9 @@ namespace Valmebex.SydeRex.Presentation.Mapping
                     {
                         throw new ArgumentOutOfRangeException("value", "Latitude cannot be greater than 90 degrees");
                     }
-                    // Subtracts whole multiples of 90: 100 becomes 100 - 1*90 = 10, and in the
-                    // branch below, -100 becomes -100 - (-2)*90 = 80.
-                    value -= Math.Floor(value / 90.0) * 90.0;
+                    // Folds back over the pole: 100 becomes 180 - 100 = 80, and in the branch
+                    // below, -100 becomes -180 + 100 = -80.
+                    value = 180.0 - value;
                 }
                 if (value < -90.0)
                 {
@@ -107,7 +107,7 @@ namespace Valmebex.SydeRex.Presentation.Mapping
                     {
                         throw new ArgumentOutOfRangeException("value", "Latitude cannot be less than -90 degrees");
                     }
-                    value -= Math.Floor(value / 90.0) * 90.0;
+                    value = -180.0 - value;
                 }
                 _latitude = value;
             }
@@ -138,8 +138,8 @@ namespace Valmebex.SydeRex.Presentation.Mapping
                     {
                         throw new ArgumentOutOfRangeException("value", "Longitude cannot be greater than 180 degrees");
                     }
-                    // Subtracts multiples of 180 the same way, so 200 becomes 20.
-                    value -= Math.Floor(value / 180.0) * 180.0;
+                    // Subtracts whole turns of 360, so 200 becomes -160.
+                    value -= Math.Floor((value + 180.0) / 360.0) * 360.0;
                 }
                 if (value < -180.0)
                 {
@@ -147,7 +147,7 @@ namespace Valmebex.SydeRex.Presentation.Mapping
                     {
                         throw new ArgumentOutOfRangeException("value", "Longitude cannot be less than -180 degrees");
                     }
-                    value -= Math.Floor(value / 180.0) * 180.0;
+                    value -= Math.Floor((value + 180.0) / 360.0) * 360.0;
                 }
                 _longitude = value;
             }
@@ -190,11 +190,10 @@ namespace Valmebex.SydeRex.Presentation.Mapping
             var nodeLatitude = options.GetElement(xmlElement, "Latitude");
             if (nodeLatitude != null)
             {
-                // The fields are written directly, so no range check or wrap runs and IsValid
-                // keeps its value. A missing element leaves its field unchanged, while text that
-                // neither culture can parse leaves 0, because TryParse sets its out value to zero
-                // on failure.
-                if (!Double.TryParse(nodeLatitude.InnerText, NumberStyles.Any, CultureInfo.InvariantCulture, out _latitude))
+                // The fields are written directly, so no range check or wrap runs. A missing
+                // element leaves its field unchanged, while text that neither culture can parse
+                // leaves 0, because TryParse sets its out value to zero on failure.
+                if (!Double.TryParse(nodeLatitude.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out _latitude))
                 {
                     Double.TryParse(nodeLatitude.InnerText, out _latitude);
                 }
@@ -202,10 +201,15 @@ namespace Valmebex.SydeRex.Presentation.Mapping
             var nodeLongitude = options.GetElement(xmlElement, "Longitude");
             if (nodeLongitude != null)
             {
-                if (!Double.TryParse(nodeLongitude.InnerText, NumberStyles.Any, CultureInfo.InvariantCulture, out _longitude))
+                if (!Double.TryParse(nodeLongitude.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out _longitude))
                 {
                     Double.TryParse(nodeLongitude.InnerText, out _longitude);
                 }
+            }
+            // A location with both coordinates loaded is set.
+            if (nodeLatitude != null && nodeLongitude != null)
+            {
+                IsValid = true;
             }
         }
     }

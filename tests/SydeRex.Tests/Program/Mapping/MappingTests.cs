@@ -86,5 +86,38 @@ namespace SydeRex.Tests.Program.Mapping
                 Assert.Equal(new Size(10.5, 20.25), xml.GetItemSize(doc.DocumentElement, "s", Size.Empty));
             });
         }
+
+        [Fact]
+        public void CommaDecimalCoordinatesParseInTheirCulture()
+        {
+            InGerman(() =>
+            {
+                var location = new GeoLocation("51,5", "-0,125", false);
+                Assert.Equal(51.5, location.Latitude);
+                Assert.Equal(-0.125, location.Longitude);
+            });
+        }
+
+        [Fact]
+        public void LongitudeWrapsByAWholeTurn()
+        {
+            var location = new GeoLocation(0, 0) { Longitude = 200 };
+            Assert.Equal(-160, location.Longitude);
+            location.Longitude = -400;
+            Assert.Equal(-40, location.Longitude);
+        }
+
+        [Fact]
+        public void LoadedLocationIsSet()
+        {
+            var doc = new XmlDocument();
+            var root = Root(doc);
+            new GeoLocation(51.5, -0.125).Save(doc, root);
+            var location = new GeoLocation();
+            location.Load(doc, root);
+            Assert.True(location.IsValid);
+            Assert.Equal(51.5, location.Latitude);
+            Assert.Equal(-0.125, location.Longitude);
+        }
     }
 }
