@@ -148,7 +148,7 @@ namespace Valmebex.SydeRex.Presentation.Controls
         {
             if (e.Key == Key.Enter)
             {
-                if (e.KeyStates == KeyStates.Toggled)
+                if (e.IsUp)
                 {
                     if (string.IsNullOrEmpty(this.Text))
                     {
@@ -166,7 +166,7 @@ namespace Valmebex.SydeRex.Presentation.Controls
                 }
             }
 
-            base.OnKeyDown(e);
+            base.OnKeyUp(e);
         }
 
         protected override void OnTextChanged(TextChangedEventArgs e)
@@ -231,10 +231,10 @@ namespace Valmebex.SydeRex.Presentation.Controls
 
         /// <summary>
         /// Reports whether the text is acceptable and, through value, the number it stands for,
-        /// clamped to range. Text that parses is always accepted. Text that does not parse is still
-        /// accepted, as 0, when the negative sign appears only at the start, there is at most one
-        /// decimal separator, and every character is a digit, separator or sign. This lets partial
-        /// input stand while the user types.
+        /// clamped to range. Text that parses is always accepted and empty text never is. Other
+        /// text that does not parse is still accepted, as 0, when the negative sign appears only
+        /// at the start, there is at most one decimal separator, and every character is a digit,
+        /// separator or sign. This lets partial input stand while the user types.
         /// </summary>
         private bool IsTextValid(out decimal value)
         {
@@ -254,7 +254,7 @@ namespace Valmebex.SydeRex.Presentation.Controls
 
             if (!decimal.TryParse(this.Text, out value))
             {
-                if (this.Text.LastIndexOf(negativeSign) > 0)
+                if (string.IsNullOrEmpty(this.Text) || this.Text.LastIndexOf(negativeSign) > 0)
                 {
                     return false;
                 }
@@ -300,7 +300,10 @@ namespace Valmebex.SydeRex.Presentation.Controls
         protected override void OnMouseUp(MouseButtonEventArgs e)
         {
             base.OnMouseUp(e);
-            this.SelectAll();
+            if (this.SelectAllOnClick)
+            {
+                this.SelectAll();
+            }
         }
 
         private void Revert()
@@ -333,12 +336,17 @@ namespace Valmebex.SydeRex.Presentation.Controls
         }
         
         /// <summary>
-        /// Clamps val into MinValue..MaxValue and returns true only when it had to change it.
-        /// MaxValue is checked first, so if MinValue exceeds MaxValue, a too-large value ends up at
-        /// MaxValue.
+        /// Clamps val into MinValue..MaxValue when UseMinAndMax is set and returns true only when it
+        /// had to change it. MaxValue is checked first, so if MinValue exceeds MaxValue, a too-large
+        /// value ends up at MaxValue.
         /// </summary>
         private bool CoerceValue(ref decimal val)
         {
+            if (!this.UseMinAndMax)
+            {
+                return false;
+            }
+
             if (val > this.MaxValue)
             {
                 val = this.MaxValue;
