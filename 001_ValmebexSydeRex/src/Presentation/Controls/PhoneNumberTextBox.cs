@@ -23,6 +23,8 @@ namespace Valmebex.SydeRex.Presentation.Controls
 
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
+            base.OnTextChanged(e);
+
             // Empty text is neither checked nor recorded, so clearing the box is always allowed.
             if (string.IsNullOrEmpty(this.Text))
             {

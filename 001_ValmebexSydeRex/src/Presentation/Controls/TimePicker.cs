@@ -1,10 +1,10 @@
 /*
  * A text box for editing a DateTime Value as text. Typing is limited to digits, the letters A, M
- * and P in either case, and the culture's time separator; any other character undoes the edit. The
- * full text is parsed only when focus leaves, and it is then either committed to Value or replaced
- * by the last accepted text. Changes to Value, from a binding or from the commit, come back
- * through TimeChanged into SetText, which writes the value's default string form and records it as
- * the accepted text.
+ * and P in either case, spaces and the culture's time and date separators; any other character
+ * undoes the edit. The full text is parsed only when focus leaves, and it is then either committed
+ * to Value or replaced by the last accepted text. Changes to Value, from a binding or from the
+ * commit, come back through TimeChanged into SetText, which writes the value's default string form
+ * and records it as the accepted text.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -84,6 +84,7 @@ namespace Valmebex.SydeRex.Presentation.Controls
         /// Read once per instance, when the control is created.
         /// </summary>
         private string timeSeperator = CultureInfo.CurrentCulture.DateTimeFormat.TimeSeparator;
+        private string dateSeperator = CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator;
         private bool m_HandleTextChanged = true;
 
         public TimePicker()
@@ -156,8 +157,9 @@ namespace Valmebex.SydeRex.Presentation.Controls
 
         private bool isCharsOK()
         {
-            // In a culture whose time separator is ":", "10:45" passes and "10.45" is undone.
-            string allowedChars = m_allowedChars + timeSeperator;
+            // In a culture whose separators are ":" and "/", "01/02/2024 10:45" passes and "10.45"
+            // is undone.
+            string allowedChars = m_allowedChars + timeSeperator + dateSeperator + " ";
             if (!this.Text.All(p => allowedChars.Contains(p)))
             {
                 return false;
@@ -176,6 +178,8 @@ namespace Valmebex.SydeRex.Presentation.Controls
 
             m_time = new DateTime();
             string newText = value.ToString();
+            // Cleared so that the written text is not character-checked and reverted.
+            this.m_HandleTextChanged = false;
             this.Text = newText;
             this.Backup();
             this.m_HandleTextChanged = true;

@@ -1,9 +1,10 @@
 /*
  * Keeps the text and the TimeSpan Time dependency property in step both ways. Typing parses the
- * text into Time, and any change to Time rewrites the text as hours, minutes and seconds, using
- * the culture's time separator. The m_HandleTextChanged flag is off while the control writes its
- * own text, so the TextChanged that follows is not parsed again. Text that fails to parse is at
- * once replaced by the current Time, and losing focus runs the parse once more.
+ * text into Time, and any change to Time rewrites the text as hours, minutes and seconds (after
+ * the days, when there are any), using the culture's time separator. The m_HandleTextChanged flag
+ * is off while the control writes its own text, so the TextChanged that follows is not parsed
+ * again. Text that fails to parse is at once replaced by the current Time, and losing focus runs
+ * the parse once more.
  */
 using System;
 using System.Windows;
@@ -88,8 +89,8 @@ namespace Valmebex.SydeRex.Presentation.Controls
             m_HandleTextChanged = false;
             // Each separator is escaped for the custom format. With ':' the format is hh\:mm\:ss,
             // so 1 hour 5 minutes shows as 01:05:00; hh is only the hours part, so whole days are
-            // not shown.
-            Text = Time.ToString(string.Format("hh\\{0}mm\\{0}ss", sep));
+            // shown before it, as 1.01:05:00, and parse back.
+            Text = Time.ToString(string.Format(Time.Days != 0 ? "d\\.hh\\{0}mm\\{0}ss" : "hh\\{0}mm\\{0}ss", sep));
             SelectionStart = m_SelectionStart;
             SelectionLength = m_SelectionLength;
             m_HandleTextChanged = true;
