@@ -32,11 +32,11 @@ namespace Valmebex.SydeRex.Presentation
             if (this.SelectorPairs != null)
             {
                 var pair = (this.SelectorPairs ?? new TypeSelectorPair[] { }).FirstOrDefault((p) => p.Type == item.GetType());
-                // The pair kept is the first whose Type equals the item's runtime type or derives
-                // from it, so list order decides among several matches. For an Animal item with
-                // pairs [Dog, Animal], the Dog pair is chosen because Animal is assignable from
-                // Dog.
-                pair = (this.SelectorPairs ?? new TypeSelectorPair[] { }).FirstOrDefault((p) => item.GetType().IsAssignableFrom(p.Type));
+                // Without a pair for the item's runtime type, the first pair whose Type is a base
+                // of it is kept, so list order decides among several base matches. For a Dog item
+                // with pairs [Animal, Dog], the Dog pair is chosen; with pairs [Animal] the Animal
+                // pair is.
+                pair = pair ?? (this.SelectorPairs ?? new TypeSelectorPair[] { }).FirstOrDefault((p) => p.Type.IsAssignableFrom(item.GetType()));
 
                 // A matching pair that has no template counts as no match.
                 if (pair != null && pair.Template != null)
