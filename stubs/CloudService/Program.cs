@@ -93,8 +93,9 @@ namespace CloudService
         {
             string operation = uri.AbsolutePath.TrimEnd('/');
             operation = operation.Substring(operation.LastIndexOf('/') + 1).ToLowerInvariant();
+            // Query values decoded as a web server reads them: '+' is a space, then the %XX escapes.
             Dictionary<string, string> query = uri.Query.TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(p => p.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => p.Length > 1 ? Uri.UnescapeDataString(p[1]) : "", StringComparer.OrdinalIgnoreCase);
+                .Select(p => p.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => p.Length > 1 ? Uri.UnescapeDataString(p[1].Replace('+', ' ')) : "", StringComparer.OrdinalIgnoreCase);
             var json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
             type = "application/json; charset=utf-8";
             answer = new byte[0];

@@ -5,6 +5,7 @@ using Valmebex.MVVM.Messaging;
 using Valmebex.Utilities;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -72,7 +73,7 @@ namespace Valmebex.SydeRex.Foundation
                     EpochToReturn.sound_file = SaveAudioFile(EpochToConvert.SoundData, EpochToConvert.StartDate.ToString("dd-MM-yy HH-mm-ss"), serial);
                 }
             }
-            catch { }
+            catch { throw; }
             if (EpochToConvert.Histograms != null)
             {
                 foreach (var item in EpochToConvert.Histograms)
@@ -345,7 +346,7 @@ namespace Valmebex.SydeRex.Foundation
                     Base64FormattingOptions.None);
 
             // Creates a WebRequest bject
-            var _request = WebRequest.Create(String.Format("{0}/CheckCredentials/?data={1}", CredentialURL, data));
+            var _request = WebRequest.Create(String.Format("{0}/CheckCredentials/?data={1}", CredentialURL, Uri.EscapeDataString(data)));
 
             _request.Credentials = CredentialCache.DefaultCredentials;
             // Set the Method property on the request object to GET.
@@ -382,10 +383,10 @@ namespace Valmebex.SydeRex.Foundation
 
         public static string Upload(PhocusServiceClient.LoggerDataTransfer model)
         {
-            var json = new JavaScriptSerializer().Serialize(model).ToString();
+            var json = new JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Serialize(model).ToString();
             var _request = (HttpWebRequest)WebRequest.Create(URL);
 
-            var data = Encoding.ASCII.GetBytes(json);
+            var data = Encoding.UTF8.GetBytes(json);
             _request.Method = "POST";
             _request.ContentType = "application/json";
             _request.Timeout = -1;
@@ -422,7 +423,7 @@ namespace Valmebex.SydeRex.Foundation
 
         public static PhocusServiceClient.LoggerDataTransfer DownloadLogger(string id, int serial, DateTime begin, DateTime end)
         {
-            var _request = (HttpWebRequest)WebRequest.Create(String.Format("{0}/DownloadLogger/?id={1}&serial={2}&begin={3}&end={4}", URL, id, serial, begin.ToString("dd|MM|yyyy-HH:mm:ss"), end.ToString("dd|MM|yyyy-HH:mm:ss")));
+            var _request = (HttpWebRequest)WebRequest.Create(String.Format("{0}/DownloadLogger/?id={1}&serial={2}&begin={3}&end={4}", URL, id, serial, begin.ToString("dd|MM|yyyy-HH:mm:ss", CultureInfo.InvariantCulture), end.ToString("dd|MM|yyyy-HH:mm:ss", CultureInfo.InvariantCulture)));
 
             _request.Credentials = CredentialCache.DefaultCredentials;
             _request.Accept = "application/json";
@@ -438,10 +439,10 @@ namespace Valmebex.SydeRex.Foundation
                 var sr = new StreamReader(response.GetResponseStream());
                 // Read the content.
                 string responseFromServer = sr.ReadToEnd();
-                var logger = new JavaScriptSerializer().Deserialize<PhocusServiceClient.LoggerDataTransfer>(responseFromServer);
                 // Clean up the streams.
                 response.Close();
                 sr.Close();
+                var logger = new JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<PhocusServiceClient.LoggerDataTransfer>(responseFromServer);
                 return logger;
             }
             catch (Exception e)
@@ -457,7 +458,7 @@ namespace Valmebex.SydeRex.Foundation
 
         public static List<LoggerDataTransfer> DownloadLoggersBetweenDates(string id, DateTime begin, DateTime end)
         {
-            var _request = (HttpWebRequest)WebRequest.Create(String.Format("{0}/DownloadLogger/?id={1}&begin={2}&end={3}", URL, id, begin.ToString("dd|MM|yyyy-HH:mm:ss"), end.ToString("dd|MM|yyyy-HH:mm:ss")));
+            var _request = (HttpWebRequest)WebRequest.Create(String.Format("{0}/DownloadLogger/?id={1}&begin={2}&end={3}", URL, id, begin.ToString("dd|MM|yyyy-HH:mm:ss", CultureInfo.InvariantCulture), end.ToString("dd|MM|yyyy-HH:mm:ss", CultureInfo.InvariantCulture)));
 
             _request.Credentials = CredentialCache.DefaultCredentials;
             _request.Accept = "application/json";
@@ -473,12 +474,12 @@ namespace Valmebex.SydeRex.Foundation
                 var sr = new StreamReader(response.GetResponseStream());
                 // Read the content.
                 string responseFromServer = sr.ReadToEnd();
-                var serializer = new JavaScriptSerializer();
-                serializer.MaxJsonLength = Int32.MaxValue;
-                var loggers = serializer.Deserialize<List<LoggerDataTransfer>>(responseFromServer);
                 // Clean up the streams.
                 response.Close();
                 sr.Close();
+                var serializer = new JavaScriptSerializer();
+                serializer.MaxJsonLength = Int32.MaxValue;
+                var loggers = serializer.Deserialize<List<LoggerDataTransfer>>(responseFromServer);
                 return loggers;
             }
             catch (Exception e)

@@ -15,7 +15,9 @@ namespace SydeRex.Tests.Program.Cloud
     {
         public const string User = "surveyor", Password = "n0ise-Pass";
         public const string Reader = "reader", ReaderPassword = "r3ad|er";
+        public const string Mapper = "mapper", MapperPassword = "Leak>F0und?"; // "mapper|Leak>F0und?" in base64 has '+' and '/'
         public static readonly Guid UserId = new Guid("5a0c1f4e-2b7d-4e8a-9c3f-6d1e2a4b8c70"), ReaderId = new Guid("0e7d3b2a-91c4-4f60-8a5b-3c2d1e0f9a84");
+        public static readonly Guid MapperId = new Guid("7c4e2a91-5d3b-4f08-b6a1-9e0d8c2f3b57");
         public readonly string Root, ServiceFolder;
         public readonly int Port;
         private readonly Process process;
@@ -26,7 +28,8 @@ namespace SydeRex.Tests.Program.Cloud
             Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "syderex-cloud-" + Guid.NewGuid().ToString("N"))).FullName;
             ServiceFolder = Path.Combine(Root, "service");
             string users = Path.Combine(Root, "users.txt");
-            File.WriteAllText(users, "# user password guid\n" + User + " " + Password + " " + UserId + "\n" + Reader + " " + ReaderPassword + " " + ReaderId + "\n");
+            File.WriteAllText(users, "# user password guid\n" + User + " " + Password + " " + UserId + "\n" + Reader + " " + ReaderPassword + " " + ReaderId + "\n"
+                + Mapper + " " + MapperPassword + " " + MapperId + "\n");
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;

@@ -197,6 +197,78 @@ namespace SydeRex.Tests.Program.Cloud
             Assert.True(DatabaseEmpty());
         }
 
+        [Fact]
+        public void CredentialsWhoseBase64HasPlusAndSlashSignIn()
+        {
+            Assert.Equal(CloudServiceFixture.MapperId, ServiceHelper.CheckUsername(CloudServiceFixture.Mapper, CloudServiceFixture.MapperPassword));
+        }
+
+        [DatabaseFact]
+        public void UploadKeepsTextOutsideAscii()
+        {
+            const string phone = "07700 900789 \u2013 Jos\u00e9";
+            NewDataFolder();
+            using (var db = DbAdapter.GetNewAdapter())
+            {
+                db.Loggers.Add(new Logger { serial = 0x5E6F, phone = phone });
+                db.SaveChanges();
+            }
+            Assert.Equal("OK", ((IPhocusRoutine)new RemoteRoutine()).UploadLoggers(CloudServiceFixture.User, CloudServiceFixture.Password));
+            Assert.Equal(phone, json.Deserialize<LoggerDataTransfer>(File.ReadAllText(StoredFile(0x5E6F))).phone_number);
+        }
+
+        // 600 KB of sound is 2.4 million characters of JSON (a byte array goes as a list of numbers).
+        [DatabaseFact]
+        public void LoggerWithALongRecordingGoesUpAndComesBack()
+        {
+            byte[] sound = Enumerable.Repeat((byte)255, 600000).ToArray();
+            string wav = Path.Combine(service.Root, "long.wav");
+            File.WriteAllBytes(wav, sound);
+            NewDataFolder();
+            using (var db = DbAdapter.GetNewAdapter())
+            {
+                db.Loggers.Add(new Logger { serial = 0x6F70 }).Epoches.Add(new Epoch { start_date_time = March, cnv = 40, sound_file = wav });
+                db.SaveChanges();
+            }
+            IPhocusRoutine routine = new RemoteRoutine();
+            Assert.Equal("OK", routine.UploadLoggers(CloudServiceFixture.User, CloudServiceFixture.Password));
+
+            NewDataFolder();
+            var result = new RoutineResult();
+            routine.DownloadLoggers(CloudServiceFixture.User, CloudServiceFixture.Password, new List<int> { 0x6F70 }, March.AddDays(-1), March.AddDays(1), ref result);
+            Assert.Contains(Resources.sDownloadSuccess, result.Messages["6F70"].ToString());
+            using (var db = DbAdapter.GetNewAdapter()) Assert.Equal(sound, File.ReadAllBytes(db.Epoches.Single().sound_file));
+        }
+
+        // Finnish writes times as 21.30.00; the service reads the dates of a download with colons.
+        [DatabaseFact]
+        public void DownloadUnderACultureWithDotsInTimes()
+        {
+            DateTime june = new DateTime(2024, 6, 1, 21, 30, 0);
+            Directory.CreateDirectory(Path.GetDirectoryName(StoredFile(0, CloudServiceFixture.ReaderId)));
+            File.WriteAllText(StoredFile(0x7071, CloudServiceFixture.ReaderId), json.Serialize(new LoggerDataTransfer
+            {
+                serial = 0x7071, UserID = CloudServiceFixture.ReaderId, Epochs = new[] { new EpochDataTransfer { StartDate = june, CNV = 70 } }
+            }));
+            IPhocusRoutine routine = new RemoteRoutine();
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fi-FI");
+            try
+            {
+                foreach (var serials in new[] { new List<int> { 0x7071 }, new List<int>() })
+                {
+                    NewDataFolder();
+                    var result = new RoutineResult();
+                    routine.DownloadLoggers(CloudServiceFixture.Reader, CloudServiceFixture.ReaderPassword, serials, june.AddHours(-1), june.AddHours(1), ref result);
+                    Assert.Contains(Resources.sDownloadSuccess, result.Messages["7071"].ToString());
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         [DatabaseFact]
         public void ProgramUploadsTheConfigurationForEachSerial()
         {
