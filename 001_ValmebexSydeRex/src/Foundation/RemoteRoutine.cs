@@ -23,8 +23,8 @@ namespace Valmebex.SydeRex.Foundation
     public class RemoteRoutine : IPhocusRoutine
     {
         /// <summary>
-        /// Returns true unless the config conversion or an upload fails; a null or empty serial
-        /// list does nothing and returns true.
+        /// Returns true unless sign-in, the config conversion or an upload fails; a null or empty
+        /// serial list does nothing and returns true.
         /// </summary>
         bool IPhocusRoutine.Program(List<int> LoggerSerials, Configuration config, ref RoutineResult result)
         {
@@ -47,9 +47,11 @@ namespace Valmebex.SydeRex.Foundation
                             // value leads to the failed-login message.
                             userId = client.GetUserID(Settings.Default.RemoteUsername, Settings.Default.RemotePassword, out resultInt);
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            Log.Error("SERVICE", ex);
                             result.AddMessage(Resources.sService, Resources.sServiceConnectionFailed);
+                            return false;
                         }
 
                         if (resultInt > -1)
@@ -96,6 +98,7 @@ namespace Valmebex.SydeRex.Foundation
                         else
                         {
                             result.AddMessage(Resources.sLogIn, Resources.sFailedLogin);
+                            success = false;
                         }
                     }
                 }
@@ -135,6 +138,7 @@ namespace Valmebex.SydeRex.Foundation
             {
                 Log.Error("SERVICE", ex);
                 result.AddMessage(Resources.sService, Resources.sServiceConnectionFailed);
+                return true;
             }
             if (resultInt > -1)
             {

@@ -292,7 +292,7 @@ namespace SydeRex.Tests.Program.Cloud
 
             Settings.Default.RemotePassword = "wrong";
             result = new RoutineResult();
-            routine.Program(new List<int> { 0x4D60 }, config, ref result);
+            Assert.False(routine.Program(new List<int> { 0x4D60 }, config, ref result));
             Assert.Contains(Resources.sFailedLogin, result.Messages[Resources.sLogIn].ToString());
             Assert.False(File.Exists(Path.Combine(service.ServiceFolder, "config", 0x4D60 + ".xml")));
         }
