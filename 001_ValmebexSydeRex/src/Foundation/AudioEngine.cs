@@ -17,6 +17,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
+using Valmebex.Utilities;
 using WPFSoundVisualizationLib;
 
 namespace Valmebex.SydeRex.Foundation
@@ -152,7 +153,7 @@ namespace Valmebex.SydeRex.Foundation
             get { return m_RepeatStop; }
             set
             {
-                if (!m_InChannelSet)
+                if (!m_InRepeatSet)
                 {
                     m_InRepeatSet = true;
 
@@ -225,6 +226,10 @@ namespace Valmebex.SydeRex.Foundation
             object sender, RunWorkerCompletedEventArgs e
         )
         {
+            if (e.Error != null)
+            {
+                Log.Error("Waveform", e.Error);
+            }
             if (e.Cancelled)
             {
                 if (!waveformGenerateWorker.IsBusy)
@@ -612,10 +617,18 @@ namespace Valmebex.SydeRex.Foundation
                 }
                 catch
                 {
+                    if (inputStream != null)
+                        inputStream.Close();
+                    inputStream = null;
+
+                    if (ActiveStream != null)
+                        ActiveStream.Close();
                     ActiveStream = null;
 
                     CanPlay = false;
 
+                    if (waveOutDevice != null)
+                        waveOutDevice.Dispose();
                     waveOutDevice = null;
                     return;
                 }
