@@ -26,36 +26,36 @@ namespace Valmebex.SydeRex.Presentation.Views
 
         private void Image_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            Task task = new Task(() => { var ss = new System.Speech.Synthesis.SpeechSynthesizer(); ss.Speak("Focus Three"); });
+            Task task = new Task(() => { using (var ss = new System.Speech.Synthesis.SpeechSynthesizer()) ss.Speak("Focus Three"); });
             task.Start();
         }
         private void Image_MouseDown2(object sender, MouseButtonEventArgs e)
         {
-            Task task = new Task(() => { var ss = new System.Speech.Synthesis.SpeechSynthesizer(); ss.Speak("Enigma Three m"); });
+            Task task = new Task(() => { using (var ss = new System.Speech.Synthesis.SpeechSynthesizer()) ss.Speak("Enigma Three m"); });
             task.Start();
         }
 
         private void Rectangle_Red(object sender, MouseButtonEventArgs e)
         {
-            Task task = new Task(() => { var ss = new System.Speech.Synthesis.SpeechSynthesizer(); ss.Speak(Valmebex.SydeRex.Properties.Resources.sSideInfoRed); });
+            Task task = new Task(() => { using (var ss = new System.Speech.Synthesis.SpeechSynthesizer()) ss.Speak(Valmebex.SydeRex.Properties.Resources.sSideInfoRed); });
             task.Start();
         }
 
         private void Rectangle_Orange(object sender, MouseButtonEventArgs e)
         {
-            Task task = new Task(() => { var ss = new System.Speech.Synthesis.SpeechSynthesizer(); ss.Speak(Valmebex.SydeRex.Properties.Resources.sSideInfoOrange); });
+            Task task = new Task(() => { using (var ss = new System.Speech.Synthesis.SpeechSynthesizer()) ss.Speak(Valmebex.SydeRex.Properties.Resources.sSideInfoOrange); });
             task.Start();
         }
 
         private void Rectangle_Green(object sender, MouseButtonEventArgs e)
         {
-            Task task = new Task(() => { var ss = new System.Speech.Synthesis.SpeechSynthesizer(); ss.Speak(Valmebex.SydeRex.Properties.Resources.sSideInfoGreen); });
+            Task task = new Task(() => { using (var ss = new System.Speech.Synthesis.SpeechSynthesizer()) ss.Speak(Valmebex.SydeRex.Properties.Resources.sSideInfoGreen); });
             task.Start();
         }
 
         private void Rectangle_Blue(object sender, MouseButtonEventArgs e)
         {
-            Task task = new Task(() => { var ss = new System.Speech.Synthesis.SpeechSynthesizer(); ss.Speak(Valmebex.SydeRex.Properties.Resources.sSideInfoBlue); });
+            Task task = new Task(() => { using (var ss = new System.Speech.Synthesis.SpeechSynthesizer()) ss.Speak(Valmebex.SydeRex.Properties.Resources.sSideInfoBlue); });
             task.Start();
         }
     }
