@@ -1369,10 +1369,10 @@ namespace Valmebex.SydeRex.Application
         public static bool ProgramLoggers(List<int> Serials, ref RoutineResult result)
         {
 
-            m_IsRunningReadback = true;
-
             foreach (var connectedDevice in Valmebex.SydeRex.Application.Device.Manager.ConnectedDevices)
             {
+                // set for each device: the finally below clears it after the previous one
+                m_IsRunningReadback = true;
                 connectedDevice.DeviceLock.EnterWriteLock();
 
                 var mode = new Phocus.PhocusCore.Commands.Mode();

@@ -142,5 +142,29 @@ namespace SydeRex.Tests.Program.Jobs
                 }
             }
         }
+
+        // With two comms devices in reach of the same logger, each of them programs it: the second is not skipped.
+        [DatabaseFact]
+        public void ProgramLoggersThroughEveryDevice()
+        {
+            using (new DeviceSide("program.txt", "program.txt"))
+            {
+                foreach (var device in Device.Manager.ConnectedDevices)   // the loggers take their device's clock
+                {
+                    var clock = new RTC("/");
+                    clock.DeviceDateTime.Value = DateTime.Now;
+                    Assert.True(device.SendCommand(clock, PhocusCommand.CommandFormat.Serial).Success);
+                }
+                var r = new RoutineResult();
+                Assert.True(((IPhocusRoutine)new LocalRoutine()).ProgramLoggers(new List<int> { 0x1A2B3C }, ref r));
+                foreach (var device in Device.Manager.ConnectedDevices)
+                {
+                    device.SendCommand(new Target(0x1A2B3C));
+                    var rtc = new RTC("");
+                    Assert.True(device.QueryCommand(rtc).Success);
+                    Assert.InRange(rtc.DeviceDateTime.Value, DateTime.Now.AddMinutes(-2), DateTime.Now.AddMinutes(1));
+                }
+            }
+        }
     }
 }
