@@ -610,7 +610,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
 
 		private void SaveBatch()
 		{
-            BatchDetail batch;
+            BatchDetail batch = null;
 			if ((ShowReadbackResults != null))
 			{
 				ShowReadbackResults(this, false);
@@ -636,6 +636,12 @@ namespace Valmebex.SydeRex.Application.ViewModels
 				}
 				catch
 				{
+					// only the 'create new batch' entry makes a new batch: not the 'select batch' entry, nor a failed update
+					if (batch != null || !IsBatchSelected)
+					{
+						Mediator.PostMessage<Toast>(MessageKeys.ShowToast, new Toast() { DisplayName = "Failed to save batch: " + SelectedBatch.description });
+						return;
+					}
 					batch = new BatchDetail();
 					batch.description = SelectedBatch.description;
 					batch.Loggers = SelectedBatch.Loggers.Select(l => context.Loggers.Find(l.serial) ?? l).ToList();

@@ -110,11 +110,13 @@ namespace SydeRex.Tests.Program.Jobs
                 batches.SelectedBatch = batches.BatchCollection.First();   // "select batch" is no batch: nothing to edit or show
                 Assert.False(batches.IsBatchSelected);
                 Assert.Empty(batches.SelectedBatchLoggers);
+                batches.SaveBatchCommand.Command.Execute(null);   // and saving it makes no batch
                 select("North");
                 batches.SelectedBatchLoggers.Single(l => l.Serial == A).IsSelected = true;
                 batches.RemoveFromBatch.Command.Execute(null);
 
                 batches = ReadbackCommsViewModel.GetPage(new SynchronizationContext()).BatchContext;
+                Assert.Equal(new[] { "North", "South" }, batches.BatchCollection.Where(b => b.batch_id > 0).Select(b => b.description));
                 select("South");
                 Assert.Equal(new[] { B, C }, Serials(batches.SelectedBatchLoggers));
                 select("North");
