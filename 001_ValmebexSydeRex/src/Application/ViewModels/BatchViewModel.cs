@@ -466,6 +466,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
 								}
 								catch (Exception)
 								{
+									context.Entry(context.Loggers.Local.First(l => l.serial == entry)).State = System.Data.Entity.EntityState.Detached;
 									Mediator.PostMessage<Toast>(MessageKeys.ShowToast, new Toast() { DisplayName = "Failed to update database with new logger, serial: " + entry.ToString() });
 								}								
 							}

@@ -353,6 +353,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
                         }
                         catch (Exception e)
                         {
+                            db.Entry(toRemove).State = System.Data.Entity.EntityState.Unchanged;
                             Mediator.PostMessage(MessageKeys.ShowToast,
                                                  new Toast
                                                  {
