@@ -168,6 +168,11 @@ namespace Valmebex.SydeRex.Application.ViewModels
                 {
                     DriveByEnabled = false;
                 }
+                if (m_SelectedDriveBy == null)
+                {
+                    OnPropertyChanged(() => DriveBy);
+                    return;
+                }
 
                 DriveByStartTime = m_SelectedDriveBy.start_time;
                 DriveByEndTime = m_SelectedDriveBy.end_time;

@@ -111,6 +111,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
             try
             {
                 DSTDate = dstDates.First(d => d > DateTime.Now);
+                DSTEndDate = new[] { currentDst.End, nextDst.End }.First(d => d > DateTime.Now);
                 DSTAdjust = TimeZone.CurrentTimeZone.GetUtcOffset(DSTDate.AddDays(1)).Hours;
             }
             catch (Exception)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using SydeRex.Tests.Program.Support;
 using Valmebex.SydeRex.Application.HelpViewModels;
@@ -30,6 +31,7 @@ namespace SydeRex.Tests.Program.Jobs
                 off.SetDay("Monday", 1);
                 off.SetDay("Saturday", 1);
                 Assert.Equal(0b1000010, off.GetDriveByDays());
+                Assert.False(new DriveByViewModel(new Configuration { driveby_id = 42 }).DriveByEnabled);   // no such drive-by row
 
                 using (var ctx = DbAdapter.GetNewAdapter())
                 {
@@ -71,6 +73,26 @@ namespace SydeRex.Tests.Program.Jobs
             Assert.Equal((at(3), at(9)), (moved.DriveByStartTime.TimeOfDay, moved.DriveByEndTime.TimeOfDay));
 
             Assert.Equal(new[] { 2, 2, 30, 59 }, new[] { 0, 1, 30, 90 }.Select(s => new DriveByViewModel { IntervalSeconds = s }.IntervalSeconds));
+        }
+
+        // In a zone with daylight saving (set as Mono reads it: TZ, its caches cleared) the time settings give the next DST end.
+        [DatabaseFact]
+        public void TimeSettingsGiveTheDaylightSavingEnd()
+        {
+            string tz = Environment.GetEnvironmentVariable("TZ");
+            Action reload = () => { TimeZoneInfo.ClearCachedData(); typeof(TimeZone).GetField("currentTimeZone", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null); };
+            try
+            {
+                Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");
+                reload();
+                using (new DeviceSide())
+                {
+                    var end = new TimeSettingsViewModel().DSTEndDate;
+                    Assert.Equal(10, end.Month);
+                    Assert.InRange(end, DateTime.Now, DateTime.Now.AddYears(1));
+                }
+            }
+            finally { Environment.SetEnvironmentVariable("TZ", tz); reload(); }
         }
 
         // CommentView (WPF) saves each edit into the comment its CommentViewModel names by logger and time; the view
