@@ -56,6 +56,13 @@ namespace Valmebex.SydeRex.Application.ViewModels
                 IsBusy = false;
                 Mediator.PostMessage(MessageKeys.CanUpdateDataPath);
             });
+            task.ContinueWith(t =>
+            {
+                ProgramStatusMessage = Properties.Resources.sConfigProgrammingFailed + " -" + t.Exception.InnerException.Message + "\r\n";
+                DisplayCommsStatus = true;
+                IsBusy = false;
+                Mediator.PostMessage(MessageKeys.CanUpdateDataPath);
+            }, TaskContinuationOptions.OnlyOnFaulted);
 
             task.Start();
         }
