@@ -684,8 +684,8 @@ namespace Valmebex.SydeRex.Application
                             {
                                 logger = item.Serial,
                                 timestamp = item.RecTimestamp,
-                                latitude = item.Location.Latitude,
-                                longitude = item.Location.Longitude,
+                                latitude = item.Location?.Latitude,
+                                longitude = item.Location?.Longitude,
                                 battery_voltage = item.BatteryVoltage,
                                 battery_remain = item.BatteryRemain,
                                 temperature = item.Temperature
@@ -1596,18 +1596,18 @@ namespace Valmebex.SydeRex.Application
                     switch (config)
                     {
                         case "PRE3":
-                            report.hour.Value = ModemConfig.report_time.Hour + 1;
+                            report.hour.Value = (ModemConfig.report_time.Hour + 1) % 24;
                             report.minute.Value = ModemConfig.report_time.Minute;
                             report.period_min.Value = 120;
                             break;
                         case "P3M":
-                            report.hour.Value = ModemConfig.report_time.Hour + 3;
+                            report.hour.Value = (ModemConfig.report_time.Hour + 3) % 24;
                             report.minute.Value = ModemConfig.report_time.Minute;
                             report.period_min.Value = 60;
 
                             break;
                         default:
-                            report.hour.Value = ModemConfig.report_time.Hour + 1;
+                            report.hour.Value = (ModemConfig.report_time.Hour + 1) % 24;
                             report.minute.Value = ModemConfig.report_time.Minute;
                             report.period_min.Value = 120;
                             break;

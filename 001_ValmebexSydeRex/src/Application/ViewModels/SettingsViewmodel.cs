@@ -231,6 +231,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
             {
                 DBPath = d.SelectedPath;
             }
+            d.Dispose();
         }
 
        
