@@ -201,7 +201,7 @@ namespace Valmebex.CommsObserver
                 }
 
 
-                line.Trim();
+                line = line.Trim();
                 if (line.Length > 0)
                 {
                     result.line.Add(line);
@@ -248,14 +248,18 @@ namespace Valmebex.CommsObserver
                         const string AUDIO = "AUDIO";
                         result.parameter.Add(AUDIO);
                         result.data.Add(line);
-                        result.ResultData.Add(AUDIO, line);
+                        if (!result.ResultData.ContainsKey(AUDIO))
+                        {
+                            result.ResultData.Add(AUDIO, line);
+                        }
                     }
 
                     // READ --> RESPONSE GIVES STATUS CODE '*' (!!SO GET THE STATUS CODE)
                     if (line.StartsWith("*"))
                     {
                         int int_result_code;
-                        if (!int.TryParse(line.Substring(1, 3), out int_result_code))
+                        string code = line.Substring(1).TrimStart();   // '*200 OK' or '* 200 OK'
+                        if (code.Length < 3 || !int.TryParse(code.Substring(0, 3), out int_result_code))
                         {
                             result.result_code = ResultCodes.PC_UNKNOWN_RESULT_CODE;
                         }

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO.Ports;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -17,6 +18,9 @@ namespace Valmebex.CommsObserver
         /// This value specifically has been changed from the legacy value of 3200 to 2000.
         /// </summary>
         public const int DEFAULT_TIMEOUT_MS = 2000;
+
+        // A complete status line ('*' at the start of a line, ended by a new line) ends the device's response
+        private static readonly Regex statusLineRegex = new Regex(@"(^|\n)\*.*\n");
         
         // Serial port used to talk to the device
         private SerialPort comport;
@@ -118,12 +122,20 @@ namespace Valmebex.CommsObserver
 
             if (buffer != null)
             {
-                request = request.Concat(buffer).ToArray();
+                request = request.Concat(buffer.Skip(buffer_offset).Take(buffer_count)).ToArray();
             }
 
             await WriteRequestAsync(request, 0, request.Length);
             watch.Restart();
-            string readString = await ReadResponseAsync();
+            string readString;
+            try
+            {
+                readString = await ReadResponseAsync();
+            }
+            catch (TimeoutException)
+            {
+                return new CommsResult { result_code = ResultCodes.COM_TIMEOUT };
+            }
 
             readString = readString.Replace(command, "");
             readString = readString.Trim('>');
@@ -134,10 +146,17 @@ namespace Valmebex.CommsObserver
 
         public async Task<string> ReadResponseAsync()
         {
-            // read data from device, wait an await before returning
+            // read data from device until its status line has come, wait an await before returning
+            // (each read throws TimeoutException when nothing comes within ReadTimeout)
             int buffer_length = 1024 * 64;
             byte[] readBuffer = new byte[buffer_length];
-            int bytesRead = await comport.BaseStream.ReadAsync(readBuffer, 0, readBuffer.Length);
+            int bytesRead = 0;
+            do
+            {
+                int offset = bytesRead;
+                bytesRead += await Task.Run(() => comport.Read(readBuffer, offset, readBuffer.Length - offset));
+            }
+            while (bytesRead < buffer_length && !statusLineRegex.IsMatch(Encoding.ASCII.GetString(readBuffer, 0, bytesRead)));
             byte[] data;
             data = new byte[bytesRead];
             Buffer.BlockCopy(readBuffer, 0, data, 0, bytesRead);
@@ -147,26 +166,26 @@ namespace Valmebex.CommsObserver
         public async Task WriteRequestAsync(byte[] buffer, int buffer_offset, int buffer_count)
         {
             // write to device, wait an await before returning
-            await comport.BaseStream.WriteAsync(buffer, 0, buffer.Length);
+            await comport.BaseStream.WriteAsync(buffer, buffer_offset, buffer_count);
         }
 
 
 
 
         // Original function, which blocks
-        // Wrapper for the new async function
+        // Wrapper for the new async function, run on the thread pool so that its awaits do not wait for the blocked caller's thread
         public CommsResult ExecuteCommand(string command)
         {
-            Task<CommsResult> task = ExecuteCommandAsync(command);
+            Task<CommsResult> task = Task.Run(() => ExecuteCommandAsync(command));
             task.Wait();
             return task.Result;
         }
 
         // Original function, which blocks
-        // Wrapper for the new async function
+        // Wrapper for the new async function, run on the thread pool so that its awaits do not wait for the blocked caller's thread
         public CommsResult ExecuteCommand(string command, int timeout_ms, byte[] buffer, int buffer_offset, int buffer_count)
         {
-            Task<CommsResult> task = ExecuteCommandAsync(command, timeout_ms, buffer, buffer_offset, buffer_count);
+            Task<CommsResult> task = Task.Run(() => ExecuteCommandAsync(command, timeout_ms, buffer, buffer_offset, buffer_count));
             task.Wait();
             return task.Result;
         }

@@ -10,7 +10,7 @@ namespace Valmebex.CommsObserver
         /// <summary>
         /// Static regex that extracts the status code from *
         /// </summary>
-        private static System.Text.RegularExpressions.Regex statusCodeRegex = new Regex(@"\*(?<code>\d*)(?<message>.*)");
+        private static System.Text.RegularExpressions.Regex statusCodeRegex = new Regex(@"\* *(?<code>\d+)(?<message>.*)");
 
 
         /// <summary>
@@ -232,6 +232,7 @@ namespace Valmebex.CommsObserver
                 return true;
             }
 
+            result_code = ResultCodes.PC_MALFORMED_RESPONSE;
             return false;
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.IO.Ports;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using SydeRex.Tests.Support;
 using Valmebex.CommsObserver;
@@ -12,15 +13,22 @@ namespace SydeRex.Tests.Comms
     public class CommsModuleTests
     {
         // Runs the device side while the module executes; bounded so a hung exchange fails instead of hanging.
-        static CommsResult Exchange(PtyPair pty, CommsModule module, Action<SerialPort> device, Func<CommsModule, CommsResult> call)
+        static CommsResult Exchange<T>(PtyPair pty, T module, Action<SerialPort> device, Func<T, CommsResult> call)
         {
             using (var s = pty.OpenDeviceEnd())
             {
                 var peer = Task.Run(() => device(s));
-                var result = call(module);
+                var result = Task.Run(() => call(module));
+                Assert.True(result.Wait(5000), "module call did not return");
                 Assert.True(peer.Wait(5000), "device side did not finish");
-                return result;
+                return result.Result;
             }
+        }
+
+        // The context of a UI thread that is blocked in the call: what is posted to it never runs.
+        class BlockedContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { }
         }
 
         [Fact]
@@ -85,6 +93,58 @@ namespace SydeRex.Tests.Comms
                 Assert.Equal(ResultCodes.COM_TIMEOUT, r.result_code);
                 module.CloseCOM();
                 Assert.Equal(ResultCodes.PC_COMMS_NOT_FOUND, new CommsModule(pty.ProgramEnd + "-gone", "").ExecuteCommand("/CFG").result_code);
+            }
+        }
+
+        [Fact]
+        public void StatusWithASpaceAfterTheAsteriskAndTwoAudioLinesAreRead()
+        {
+            using (var pty = new PtyPair())
+            {
+                var module = new CommsModule(pty.ProgramEnd, "PX000123");
+                var r = Exchange(pty, module, s => { s.ReadTo("\r"); s.Write("!A1\r\n!A2\r\n* 200 OK\r\n"); }, m => m.ExecuteCommand("/CORDUMP=1", 2000));
+                Assert.Equal(ResultCodes.OK, r.result_code);
+                Assert.Equal("!A1", r.ResultData["AUDIO"]);
+                module.CloseCOM();
+            }
+            var parsed = new CommsResult();
+            Assert.True(parsed.Parse("* 200 OK"));
+            Assert.True(parsed.Success);
+            var noStatus = new CommsResult();
+            Assert.False(noStatus.Parse("NAME: M02H30"));
+            Assert.False(noStatus.Success);
+        }
+
+        [Fact]
+        public void ExtendedModuleReadsAChunkedReplySendsTheGivenBufferPartAndTimesOut()
+        {
+            using (var pty = new PtyPair())
+            {
+                var module = new CommsModuleExtended(pty.ProgramEnd, "PX000123");
+                var buffer = Enumerable.Range(0, 60).Select(i => (byte)(i * 7)).ToArray();
+                var got = new byte[51];
+                var r = Exchange(pty, module, s =>
+                {
+                    Assert.Equal("/SCRIPTLOAD=1", s.ReadTo("\r"));
+                    for (int n = 0; n < got.Length;) n += s.Read(got, n, got.Length - n);
+                    s.Write("NAME: M02H30\r\n*2");
+                    Thread.Sleep(300);
+                    s.Write("00 OK\r\n");
+                }, m => m.ExecuteCommand("/SCRIPTLOAD=1", 2000, buffer, 5, 51));
+                Assert.Equal(ResultCodes.OK, r.result_code);
+                Assert.Equal(buffer.Skip(5).Take(51), got);
+
+                // the blocking call made on a UI thread
+                r = Exchange(pty, module, s => { s.ReadTo("\r"); s.Write("*200 OK\r\n"); }, m =>
+                {
+                    SynchronizationContext.SetSynchronizationContext(new BlockedContext());
+                    try { return m.ExecuteCommand("/CFG"); } finally { SynchronizationContext.SetSynchronizationContext(null); }
+                });
+                Assert.Equal(ResultCodes.OK, r.result_code);
+
+                r = Exchange(pty, module, s => s.ReadTo("\r"), m => m.ExecuteCommand("/CFG", 300, null, 0, 0));
+                Assert.Equal(ResultCodes.COM_TIMEOUT, r.result_code);
+                module.CloseCOM();
             }
         }
     }
