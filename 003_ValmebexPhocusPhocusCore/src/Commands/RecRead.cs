@@ -33,6 +33,11 @@ namespace Valmebex.Phocus.PhocusCore.Commands
         private static Regex DigitsRegex = new Regex(@"\d+");
 
         /// <summary>
+        /// Regular expression to match a number with its sign and decimals in a string
+        /// </summary>
+        private static Regex NumberRegex = new Regex(@"-?\d+(\.\d+)?");
+
+        /// <summary>
         /// GPS confidence code of a position in the southern and western hemispheres
         /// </summary>
         private const int GPS_SOUTH_WEST = 254;
@@ -383,7 +388,7 @@ namespace Valmebex.Phocus.PhocusCore.Commands
                     // Unit Battery
                     if (commandResult.TryGetValue(BATTERY_VOLTAGE_PARAMETER, out value))
                     {
-                        Match match = DigitsRegex.Match(value);
+                        Match match = NumberRegex.Match(value);
                         if (match.Success)
                         {
                             LoggerData.BatteryVoltage = Convert.ToSingle(match.Value, CultureInfo.InvariantCulture.NumberFormat);
@@ -407,7 +412,7 @@ namespace Valmebex.Phocus.PhocusCore.Commands
                     // Temperature
                     if (commandResult.TryGetValue(TEMPERATURE_PARAMETER, out value))
                     {
-                        Match match = DigitsRegex.Match(value);
+                        Match match = NumberRegex.Match(value);
                         if (match.Success)
                         {
                             LoggerData.Temperature = Convert.ToSingle(match.Value, CultureInfo.InvariantCulture.NumberFormat);
@@ -501,8 +506,8 @@ namespace Valmebex.Phocus.PhocusCore.Commands
                     if (match.Success)
                     {
                         epoch.Type = (EpochLogType)Convert.ToInt32(match.Value);
+                        LoggerData.EpochType = (EpochLogType)Convert.ToInt32(match.Value);
                     }
-                    LoggerData.EpochType = (EpochLogType)Convert.ToInt32(match.Value);
                 }
 
                 switch (epoch.Type)
@@ -562,7 +567,7 @@ namespace Valmebex.Phocus.PhocusCore.Commands
 							// Battery Voltage
 							if (commandResult.TryGetValue(BATTERY_VOLTAGE_PARAMETER, out value))
 							{
-								Match match = DigitsRegex.Match(value);
+								Match match = NumberRegex.Match(value);
 								if (match.Success)
 								{
 									epoch.BatteryVoltage = Convert.ToSingle(match.Value, CultureInfo.InvariantCulture.NumberFormat);
@@ -585,7 +590,7 @@ namespace Valmebex.Phocus.PhocusCore.Commands
 							// Temperature
 							if (commandResult.TryGetValue(TEMPERATURE_PARAMETER, out value))
 							{
-								Match match = DigitsRegex.Match(value);
+								Match match = NumberRegex.Match(value);
 								if (match.Success)
 								{
 									epoch.Temperature = Convert.ToSingle(match.Value, CultureInfo.InvariantCulture.NumberFormat);
@@ -767,7 +772,7 @@ namespace Valmebex.Phocus.PhocusCore.Commands
                         // Unit Battery
                         if (commandResult.TryGetValue(BATTERY_VOLTAGE_PARAMETER, out value))
                         {
-                            Match match = DigitsRegex.Match(value);
+                            Match match = NumberRegex.Match(value);
                             if (match.Success)
                             {
                                 LoggerData.BatteryVoltage = Convert.ToSingle(match.Value, CultureInfo.InvariantCulture.NumberFormat);
@@ -1044,7 +1049,7 @@ namespace Valmebex.Phocus.PhocusCore.Commands
                 angleMin = (float.Parse(new string(degreesPart.Skip(2).ToArray())));
             }
 
-            var angleSec = float.Parse(new string(minutesPart.Take(2).ToArray()) + "." + new string(minutesPart.Skip(2).ToArray()));
+            var angleSec = float.Parse(new string(minutesPart.Take(2).ToArray()) + "." + new string(minutesPart.Skip(2).ToArray()), CultureInfo.InvariantCulture);
 
             var coordinate = lineDegree + (angleMin / 60) + ((angleSec / 3600));
 

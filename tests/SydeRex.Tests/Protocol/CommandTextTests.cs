@@ -27,6 +27,10 @@ namespace SydeRex.Tests.Protocol
             oldComms.Fields.RemoveAt(8);
             oldComms.Fields.RemoveAt(8);
             var script = new ScriptLoad(1, "AT+CREG?\r", "/");
+            var sms = new CFGSMS("/");
+            sms.Fields[0].Parse("+447700900123");
+            sms.Fields[1].Parse("07700900124");
+            var ccp = (PhocusCommand)Activator.CreateInstance(typeof(CFGSMS).Assembly.GetType(typeof(CFGSMS).Namespace + ".CFGCCP"), "/");
 
             var cases = new List<Tuple<PhocusCommand, F, string>>
             {
@@ -48,6 +52,10 @@ namespace SydeRex.Tests.Protocol
                 Tuple.Create<PhocusCommand, F, string>(new Mode(ModeEnum.Wired), F.Serial, "/MODE=2"),
                 Tuple.Create<PhocusCommand, F, string>(script, F.Serial, "/SCRIPTLOAD=1"),
                 Tuple.Create<PhocusCommand, F, string>(script, F.CommandWithSymbolOnly, "/SCRIPTLOAD"),
+                Tuple.Create<PhocusCommand, F, string>(new Script("AT+CSQ", ""), F.Serial, "AT+CSQ"),
+                Tuple.Create<PhocusCommand, F, string>(new Script(), F.Serial, "SCRIPTLOAD"),
+                Tuple.Create<PhocusCommand, F, string>(sms, F.Serial, "/CFGSMS=+447700900123,07700900124,0,0,0"),
+                Tuple.Create<PhocusCommand, F, string>(ccp, F.CommandWithSymbolOnly, "/CFGCCP"),
                 Tuple.Create<PhocusCommand, F, string>(new CHG(0), F.Serial, "/CHG=0"),
                 Tuple.Create<PhocusCommand, F, string>(new AutoWake(false), F.Serial, "/AUTOWAKE=0"),
                 Tuple.Create<PhocusCommand, F, string>(new LI(""), F.Serial, "LI"),

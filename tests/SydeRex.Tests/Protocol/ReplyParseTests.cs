@@ -5,6 +5,7 @@ using Valmebex.Phocus.PhocusCore.Commands;
 using Valmebex.Phocus.PhocusCore.Commands.Audio;
 using Valmebex.Phocus.PhocusCore.Commands.Configuration;
 using Valmebex.Phocus.PhocusCore.Data;
+using Valmebex.Phocus.PhocusCore.Fields;
 using Xunit;
 
 namespace SydeRex.Tests.Protocol
@@ -141,6 +142,11 @@ namespace SydeRex.Tests.Protocol
             var comms = new CommsConfig("/");
             Assert.True(comms.Parse(Reply("AUTO DOWNLOAD THRESH", "3 (on)", "COMMISSIONING DELAY", "5 days"), true));
             Assert.Equal(0, comms.lcd_language.Value);
+
+            // CFG flags 3 are the RTC temperature and drive-by flags, not the report flag
+            var cfg = new ConfigCommand("/");
+            Assert.True(cfg.Parse(Reply("SERIAL", "1A2B3C", "FLAGS", "3"), true));
+            Assert.False(((FieldEnum<ConfigCommand.ConfigFlagEnum>)cfg.Fields[1]).Value.HasFlag(ConfigCommand.ConfigFlagEnum.REPORT));
         }
     }
 }

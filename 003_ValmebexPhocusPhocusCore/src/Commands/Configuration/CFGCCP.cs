@@ -5,7 +5,7 @@ namespace Valmebex.Phocus.PhocusCore.Commands.Configuration
 {
     class CFGCCP : PhocusCommand
     {
-        private const String COMMAND = "CFGSMS";
+        private const String COMMAND = "CFGCCP";
 
         public PhocusCore.Fields.FieldInt32 coulombs_per_second { get { return (PhocusCore.Fields.FieldInt32)(Fields[0]); } }
         public PhocusCore.Fields.FieldInt32 session_fixed { get { return (PhocusCore.Fields.FieldInt32)(Fields[1]); } }

@@ -48,7 +48,7 @@ namespace Valmebex.Phocus.PhocusCore.Commands.Configuration
 			NONE = 0,
 			RTC_TEMP = 1,
 			DRIVEBY = 2,
-			REPORT = 3,
+			REPORT = 4,
 		}
 	}
 }

@@ -14,7 +14,6 @@ namespace Valmebex.Phocus.PhocusCore.Commands.Configuration
 		public Script(string Text, string strSendPrefix = "")
 			: base(Text, strSendPrefix)
 		{
-			COMMAND = Text;
 		}
 
 		protected override bool OnParse(Dictionary<string, string> commandResult)
