@@ -50,7 +50,7 @@ namespace Valmebex.Collections
                         for( int i=0; i<newItems.Length; i++ )
                         {
                             destination.Insert(e.OldStartingIndex + i, newItems[i]);
-                            destination.Remove(oldItems[i]);
+                            destination.RemoveAt(e.OldStartingIndex + i + 1);
                         }
                     }
                     break;

@@ -117,11 +117,10 @@ namespace Valmebex.Threading
 			bool hasNext = false;
 			SendOrPostCallback sendOrPost = p => { hasNext = m_Enumerator.MoveNext(); };
 	
-			// MoveNext runs through Send only when the step is synchronised and the context
-			// reports that it requires wait notification. Otherwise it runs directly on the
-			// calling thread, which after the first step is the thread-pool thread that ran the
-			// previous action.
-			if (issynchronised && synccontext != null && synccontext.IsWaitNotificationRequired())
+			// MoveNext runs through Send when the step is synchronised and there is a context.
+			// Otherwise it runs directly on the calling thread, which after the first step is the
+			// thread-pool thread that ran the previous action.
+			if (issynchronised && synccontext != null)
 			{
 				synccontext.Send(sendOrPost, null);
 			}

@@ -50,9 +50,11 @@ namespace Valmebex.Utilities
 		{
 			try
 			{
-				FileStream fileStream = new FileStream(fileName, FileMode.Create, FileAccess.Write);
-				fileStream.Write(byteArray, 0, byteArray.Length);
-				fileStream.Close();
+				using (FileStream fileStream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+				{
+					fileStream.Write(byteArray, 0, byteArray.Length);
+					fileStream.Close();
+				}
 				return true;
 			}
 			catch (Exception exception)

@@ -236,11 +236,14 @@ namespace Valmebex.Utilities
 
 		private void HandleQueue()
 		{
-			while (m_MessageQueue.Count > 0)
+			while (true)
 			{
 				String message = null;
 				lock (m_MessageQueue)
 				{
+					// The thread ends when it finds the queue empty under the lock, so PutMessage
+					// starts a new one for any later message.
+					if (m_MessageQueue.Count == 0) { m_QueueThread = null; return; }
 					// Writing inside the queue lock keeps file order equal to enqueue order; the
 					// event is raised outside it so handlers do not hold up producers.
 					message = m_MessageQueue.Dequeue();
@@ -372,7 +375,7 @@ namespace Valmebex.Utilities
 				List<String> messages = new List<String>();
 				StringBuilder sb = new StringBuilder();
 
-				if (LogFile.Exists)
+				if (LogFile != null && LogFile.Exists)
 				{
 					using (FileStream fs = LogFile.OpenRead())
 					{

@@ -20,7 +20,7 @@ namespace SydeRex.Tests.Base
         class CountingContext : SynchronizationContext
         {
             public int Sends;
-            public CountingContext() { SetWaitNotificationRequired(); }
+            public CountingContext(bool waitNotification = true) { if (waitNotification) SetWaitNotificationRequired(); }
             public override void Send(SendOrPostCallback d, object state) { Interlocked.Increment(ref Sends); d(state); }
         }
 
@@ -40,10 +40,12 @@ namespace SydeRex.Tests.Base
             Assert.Equal(new[] { "one", "next", "two", "next" }, log);
         }
 
-        [Fact]
-        public void AdvancesThroughTheContextOnlyWhenSynchronised()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)] // an ordinary UI context, which requires no wait notification
+        public void AdvancesThroughTheContextOnlyWhenSynchronised(bool waitNotification)
         {
-            var context = new CountingContext();
+            var context = new CountingContext(waitNotification);
             var done = new ManualResetEventSlim();
             Coroutine.Start(Chain(new List<string>(), done, Coroutine.Get(() => { }, false), Coroutine.Get(() => { }, context)), context);
             Assert.True(done.Wait(5000));
