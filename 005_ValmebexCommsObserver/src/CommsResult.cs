@@ -212,7 +212,9 @@ namespace Valmebex.CommsObserver
 
         public string ResultDescription()
         {
-            return ResultCode_dict[(uint)result_code];
+            // codes of the device that the table does not hold (e.g. 220 unknown command) are described by their name
+            string description;
+            return ResultCode_dict.TryGetValue((uint)result_code, out description) ? description : result_code.ToString();
         }
 
         public bool Parse(string inputString)

@@ -97,7 +97,7 @@ namespace SydeRex.Tests.Comms
         }
 
         [Fact]
-        public void StatusWithASpaceAfterTheAsteriskAndTwoAudioLinesAreRead()
+        public void StatusWithASpaceTwoAudioLinesAndCodesOutsideTheTableAreRead()
         {
             using (var pty = new PtyPair())
             {
@@ -113,6 +113,7 @@ namespace SydeRex.Tests.Comms
             var noStatus = new CommsResult();
             Assert.False(noStatus.Parse("NAME: M02H30"));
             Assert.False(noStatus.Success);
+            Assert.Equal("UNKNOWN_COMMAND", new CommsResult { result_code = ResultCodes.UNKNOWN_COMMAND }.ResultDescription());
         }
 
         [Fact]
