@@ -10,7 +10,7 @@ namespace Valmebex.CommsObserver
         /// <summary>
         /// Static regex that extracts the status code from *
         /// </summary>
-        private static System.Text.RegularExpressions.Regex statusCodeRegex = new Regex(@"\*(?<code>\d*)(?<message>.*)");
+        private static System.Text.RegularExpressions.Regex statusCodeRegex = new Regex(@"\* *(?<code>\d+)(?<message>.*)");
 
 
         /// <summary>
@@ -212,7 +212,9 @@ namespace Valmebex.CommsObserver
 
         public string ResultDescription()
         {
-            return ResultCode_dict[(uint)result_code];
+            // codes of the device that the table does not hold (e.g. 220 unknown command) are described by their name
+            string description;
+            return ResultCode_dict.TryGetValue((uint)result_code, out description) ? description : result_code.ToString();
         }
 
         public bool Parse(string inputString)
@@ -232,6 +234,7 @@ namespace Valmebex.CommsObserver
                 return true;
             }
 
+            result_code = ResultCodes.PC_MALFORMED_RESPONSE;
             return false;
         }
     }
