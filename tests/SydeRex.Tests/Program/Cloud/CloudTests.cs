@@ -14,6 +14,7 @@ using Valmebex.SydeRex.PhocusServiceClient;
 using Valmebex.SydeRex.Properties;
 using Valmebex.SydeRex.SydeRexDatabase;
 using SydeRex.Tests.Program.Support;
+using SydeRex.Tests.Support;
 using Xunit;
 
 namespace SydeRex.Tests.Program.Cloud
@@ -251,9 +252,7 @@ namespace SydeRex.Tests.Program.Cloud
                 serial = 0x7071, UserID = CloudServiceFixture.ReaderId, Epochs = new[] { new EpochDataTransfer { StartDate = june, CNV = 70 } }
             }));
             IPhocusRoutine routine = new RemoteRoutine();
-            var culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fi-FI");
-            try
+            Culture.Run("fi-FI", () =>
             {
                 foreach (var serials in new[] { new List<int> { 0x7071 }, new List<int>() })
                 {
@@ -262,11 +261,7 @@ namespace SydeRex.Tests.Program.Cloud
                     routine.DownloadLoggers(CloudServiceFixture.Reader, CloudServiceFixture.ReaderPassword, serials, june.AddHours(-1), june.AddHours(1), ref result);
                     Assert.Contains(Resources.sDownloadSuccess, result.Messages["7071"].ToString());
                 }
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            });
         }
 
         [DatabaseFact]

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Threading;
 using SydeRex.Tests.Program.Support;
+using SydeRex.Tests.Support;
 using Valmebex.Phocus.PhocusCore.Commands;
 using Valmebex.Phocus.PhocusCore.Commands.Configuration;
 using Valmebex.SydeRex.Application;
@@ -90,18 +90,15 @@ namespace SydeRex.Tests.Program.Jobs
             {
                 Program(Editor());
                 var vm = new ProgramCommsViewModel(new SynchronizationContext());
-                var culture = Thread.CurrentThread.CurrentCulture;
-                try
+                foreach (var name in new[] { "de-DE", "th-TH" })
                 {
-                    foreach (var name in new[] { "de-DE", "th-TH" })
+                    Culture.Run(name, () =>
                     {
-                        Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
                         vm.LoadCommand.Command.Execute(null);
                         Assert.False(vm.DisplayReadBackError, name);
                         Assert.Equal(FirstTx, Device.ReadDeviceConfig().BroadcastConfiguration.first_transmission);
-                    }
+                    });
                 }
-                finally { Thread.CurrentThread.CurrentCulture = culture; }
                 Assert.Equal("M05H45", vm.ConfigName);
                 Assert.Equal(new[] { Epoch1, Epoch1.AddHours(1), Epoch1.AddHours(2) }, new[] { vm.Epoch1StartDate, vm.Epoch2StartDate, vm.Epoch3StartDate });
                 Assert.Equal(new[] { 17, 18, 19 }, new[] { vm.Epoch1Threshold, vm.Epoch2Threshold, vm.Epoch3Threshold });

@@ -1,9 +1,8 @@
 using System;
-using System.Globalization;
 using System.Linq;
-using System.Threading;
 using System.Windows;
 using System.Xml;
+using SydeRex.Tests.Support;
 using Valmebex.SydeRex.Presentation.Mapping;
 using Xunit;
 
@@ -12,17 +11,6 @@ namespace SydeRex.Tests.Program.Mapping
     // Values saved by XmlHelper and GeoLocation read back as they were, also under a culture with ',' as decimal mark.
     public class MappingTests
     {
-        static void InGerman(Action action)
-        {
-            var culture = Thread.CurrentThread.CurrentCulture;
-            try
-            {
-                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-                action();
-            }
-            finally { Thread.CurrentThread.CurrentCulture = culture; }
-        }
-
         static XmlElement Root(XmlDocument doc)
         {
             return new XmlHelper(doc).AddElement(null, "root");
@@ -40,7 +28,7 @@ namespace SydeRex.Tests.Program.Mapping
         [Fact]
         public void DatesRoundTripUnderADotDateSeparator()
         {
-            InGerman(() =>
+            Culture.Run("de-DE", () =>
             {
                 var doc = new XmlDocument();
                 var xml = new XmlHelper(doc);
@@ -53,7 +41,7 @@ namespace SydeRex.Tests.Program.Mapping
         [Fact]
         public void FractionalPointsRoundTrip()
         {
-            InGerman(() =>
+            Culture.Run("de-DE", () =>
             {
                 var doc = new XmlDocument();
                 var xml = new XmlHelper(doc);
@@ -65,7 +53,7 @@ namespace SydeRex.Tests.Program.Mapping
         [Fact]
         public void FractionalPointListsRoundTrip()
         {
-            InGerman(() =>
+            Culture.Run("de-DE", () =>
             {
                 var doc = new XmlDocument();
                 var xml = new XmlHelper(doc);
@@ -78,7 +66,7 @@ namespace SydeRex.Tests.Program.Mapping
         [Fact]
         public void FractionalSizesRoundTrip()
         {
-            InGerman(() =>
+            Culture.Run("de-DE", () =>
             {
                 var doc = new XmlDocument();
                 var xml = new XmlHelper(doc);
@@ -90,7 +78,7 @@ namespace SydeRex.Tests.Program.Mapping
         [Fact]
         public void CommaDecimalCoordinatesParseInTheirCulture()
         {
-            InGerman(() =>
+            Culture.Run("de-DE", () =>
             {
                 var location = new GeoLocation("51,5", "-0,125", false);
                 Assert.Equal(51.5, location.Latitude);
