@@ -102,11 +102,10 @@ namespace Valmebex.SydeRex.Application
             connectedDevice.DeviceLock.EnterWriteLock();
 
             var mode = new Phocus.PhocusCore.Commands.Mode();
+            var soundReadbackSuccess = false;
 
             try
             {
-                var soundReadbackSuccess = false;
-
                 result.Success = ReadBack(connectedDevice);
 
                 if (result.Success)
@@ -250,7 +249,8 @@ namespace Valmebex.SydeRex.Application
             }
             finally
             {
-                if (m_IsRunningReadback)
+                // undoes the switch to wired mode without auto readback, after a cancel too
+                if (soundReadbackSuccess)
                 {
                     // AUTOREADBACK=1;
                     connectedDevice.SendCommand(new Phocus.PhocusCore.Commands.CHG(1), Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);

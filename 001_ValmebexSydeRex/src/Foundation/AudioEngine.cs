@@ -251,87 +251,96 @@ namespace Valmebex.SydeRex.Foundation
         {
             WaveformGenerationParams waveformDataParams = (e.Argument as WaveformGenerationParams);
             WaveFileReader waveformMp3Stream = new WaveFileReader(waveformDataParams.Path);
-            WaveChannel32 waveformInputStream = new WaveChannel32(waveformMp3Stream);
+            WaveChannel32 waveformInputStream = null;
+            // the streams are closed even when the channel rejects the file or a read fails
+            try
+            {
+                waveformInputStream = new WaveChannel32(waveformMp3Stream);
 
-            waveformInputStream.Sample += waveStream_Sample;
+                waveformInputStream.Sample += waveStream_Sample;
 
-            int frameLength = fftDataSize;
-            // Block count scaled by two; it sets how far apart the thresholds below lie.
-            int frameCount = (int)((double)waveformInputStream.Length /
-                            (double)frameLength) * 2;
+                int frameLength = fftDataSize;
+                // Block count scaled by two; it sets how far apart the thresholds below lie.
+                int frameCount = (int)((double)waveformInputStream.Length /
+                                (double)frameLength) * 2;
 
-            byte[] readBuffer = new byte[frameLength];
-            waveformAggregator = new SampleAggregator(frameLength);
+                byte[] readBuffer = new byte[frameLength];
+                waveformAggregator = new SampleAggregator(frameLength);
 
-            // Starting at float.MinValue makes the first block's maxima always replace these.
-            float maxLeftPointLevel = float.MinValue;
-            float maxRightPointLevel = float.MinValue;
-            int currentPointIndex = 0;
-            float[] waveformCompressedPoints = new float[waveformDataParams.Points];
+                // Starting at float.MinValue makes the first block's maxima always replace these.
+                float maxLeftPointLevel = float.MinValue;
+                float maxRightPointLevel = float.MinValue;
+                int currentPointIndex = 0;
+                float[] waveformCompressedPoints = new float[waveformDataParams.Points];
             
-            List<float> waveformData = new List<float>(); ;
-            List<int> waveMaxPointIndexes = new List<int>();
-            // Thresholds grow evenly up to frameCount. Example: frameCount 4000 and 2000 points
-            // give rounded thresholds 2, 4, 6, …, 4000.
-            for (int i = 1; i <= waveformDataParams.Points; i++)
-            {
-                waveMaxPointIndexes.Add((int)Math.Round(frameCount * ((double)i / (double)waveformDataParams.Points), 0));
+                List<float> waveformData = new List<float>(); ;
+                List<int> waveMaxPointIndexes = new List<int>();
+                // Thresholds grow evenly up to frameCount. Example: frameCount 4000 and 2000 points
+                // give rounded thresholds 2, 4, 6, …, 4000.
+                for (int i = 1; i <= waveformDataParams.Points; i++)
+                {
+                    waveMaxPointIndexes.Add((int)Math.Round(frameCount * ((double)i / (double)waveformDataParams.Points), 0));
+                }
+
+                int currentWorkerThreadLoop = 0;
+                while (currentPointIndex * 2 < waveformDataParams.Points)
+                {
+                    waveformInputStream.Read(readBuffer, 0, readBuffer.Length);
+
+                    waveformData.Add(waveformAggregator.LeftMaxVolume);
+                    waveformData.Add(waveformAggregator.RightMaxVolume);
+
+                    if (waveformAggregator.LeftMaxVolume > maxLeftPointLevel)
+                        maxLeftPointLevel = waveformAggregator.LeftMaxVolume;
+                    if (waveformAggregator.RightMaxVolume > maxRightPointLevel)
+                        maxRightPointLevel = waveformAggregator.RightMaxVolume;
+
+                    if (currentWorkerThreadLoop > waveMaxPointIndexes[currentPointIndex])
+                    {
+                        waveformCompressedPoints[(currentPointIndex * 2)] = maxLeftPointLevel;
+                        waveformCompressedPoints[(currentPointIndex * 2) + 1] = maxRightPointLevel;
+                        maxLeftPointLevel = float.MinValue;
+                        maxRightPointLevel = float.MinValue;
+                        currentPointIndex++;
+                    }
+
+                    // Every 3000 blocks, including the first, a copy of the partial array is published
+                    // through the dispatcher so the view can draw progress while the worker keeps
+                    // writing its own array.
+                    if (currentWorkerThreadLoop % 3000 == 0)
+                    {
+                        float[] clonedData = (float[])waveformCompressedPoints.Clone();
+                        System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => { WaveformData = clonedData; }));
+                    }
+
+                    // Checked once per block; after a cancel the partial array is still published
+                    // below before the streams are closed.
+                    if (waveformGenerateWorker.CancellationPending)
+                    {
+                        e.Cancel = true;
+                        break;
+                    }
+
+                    currentWorkerThreadLoop++;
+                }
+
+                // Marshalled to the UI thread because WaveformData raises PropertyChanged for bound
+                // controls.
+                float[] finalClonedData = (float[])waveformCompressedPoints.Clone();
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => { WaveformData = finalClonedData; }));
             }
-
-            int currentWorkerThreadLoop = 0;
-            while (currentPointIndex * 2 < waveformDataParams.Points)
+            finally
             {
-                waveformInputStream.Read(readBuffer, 0, readBuffer.Length);
-
-                waveformData.Add(waveformAggregator.LeftMaxVolume);
-                waveformData.Add(waveformAggregator.RightMaxVolume);
-
-                if (waveformAggregator.LeftMaxVolume > maxLeftPointLevel)
-                    maxLeftPointLevel = waveformAggregator.LeftMaxVolume;
-                if (waveformAggregator.RightMaxVolume > maxRightPointLevel)
-                    maxRightPointLevel = waveformAggregator.RightMaxVolume;
-
-                if (currentWorkerThreadLoop > waveMaxPointIndexes[currentPointIndex])
+                if (waveformInputStream != null)
                 {
-                    waveformCompressedPoints[(currentPointIndex * 2)] = maxLeftPointLevel;
-                    waveformCompressedPoints[(currentPointIndex * 2) + 1] = maxRightPointLevel;
-                    maxLeftPointLevel = float.MinValue;
-                    maxRightPointLevel = float.MinValue;
-                    currentPointIndex++;
+                    waveformInputStream.Close();
+                    waveformInputStream.Dispose();
+                    waveformInputStream = null;
                 }
-
-                // Every 3000 blocks, including the first, a copy of the partial array is published
-                // through the dispatcher so the view can draw progress while the worker keeps
-                // writing its own array.
-                if (currentWorkerThreadLoop % 3000 == 0)
-                {
-                    float[] clonedData = (float[])waveformCompressedPoints.Clone();
-                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => { WaveformData = clonedData; }));
-                }
-
-                // Checked once per block; after a cancel the partial array is still published
-                // below before the streams are closed.
-                if (waveformGenerateWorker.CancellationPending)
-                {
-                    e.Cancel = true;
-                    break;
-                }
-
-                currentWorkerThreadLoop++;
+                waveformMp3Stream.Close();
+                waveformMp3Stream.Dispose();
+                waveformMp3Stream = null;
             }
-
-            // Marshalled to the UI thread because WaveformData raises PropertyChanged for bound
-            // controls.
-            float[] finalClonedData = (float[])waveformCompressedPoints.Clone();
-            System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => { WaveformData = finalClonedData; }));
-
-
-            waveformInputStream.Close();
-            waveformInputStream.Dispose();
-            waveformInputStream = null;
-            waveformMp3Stream.Close();
-            waveformMp3Stream.Dispose();
-            waveformMp3Stream = null;
         }
         /// <summary>
         /// Argument passed from GenerateWaveformData to the worker: the output point count and the

@@ -159,7 +159,13 @@ namespace Valmebex.SydeRex.Application.ViewModels
                     catch { }
 
                 }
-                catch { }
+                catch (Exception e)
+                {
+                    // faulty data (e.g. an epoch without a start time) leaves the form part loaded: say so
+                    Toast t = new Toast();
+                    t.DisplayName = Properties.Resources.sCFGFailed + " - " + e.Message;
+                    Mediator.PostMessage(MessageKeys.ShowToast, t);
+                }
 
                 canEdit = true;
                 SetConfigName();
@@ -873,7 +879,14 @@ namespace Valmebex.SydeRex.Application.ViewModels
                         this.ModemVM.SelectedModemID = (int)mc.id;
                         this.ModemVM.ModemConfig = mc;
                     }
-                    catch { }
+                    catch
+                    {
+                        // e.g. a port that is not a number: the configuration is not programmed without its modem part
+                        Toast t = new Toast();
+                        t.DisplayName = Properties.Resources.sModemConfigFailed;
+                        Mediator.PostMessage(MessageKeys.ShowToast, t);
+                        return null;
+                    }
                 }
 
                 try
