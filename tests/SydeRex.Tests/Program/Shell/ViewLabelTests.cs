@@ -14,9 +14,9 @@ namespace SydeRex.Tests.Program.Shell
         public void EveryResourceTheViewsReadHasAText()
         {
             var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(folder.FullName, "001_ValmebexSydeRex")))
+            while (!Directory.Exists(Path.Combine(folder.FullName, "Valmebex.SydeRex")))
                 folder = folder.Parent;
-            var keys = Directory.GetFiles(Path.Combine(folder.FullName, "001_ValmebexSydeRex"), "*.xaml", SearchOption.AllDirectories)
+            var keys = Directory.GetFiles(Path.Combine(folder.FullName, "Valmebex.SydeRex"), "*.xaml", SearchOption.AllDirectories)
                 .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"p:Resources\.(\w+)").Cast<Match>().Select(m => m.Groups[1].Value))
                 .Distinct().ToList();
 
