@@ -11,7 +11,7 @@ using Xunit;
 
 namespace SydeRex.Tests.Program.Jobs
 {
-    // Jobs 1-3 of issue 12: the readback screen opens, scanning for loggers, and batches.
+    // The readback screen opens, scanning for loggers, and batches.
     [Collection("DataFolder")]
     public class BatchJobTests : IDisposable
     {

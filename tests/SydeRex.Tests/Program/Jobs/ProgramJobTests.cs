@@ -15,7 +15,7 @@ using Res = Valmebex.SydeRex.Properties.Resources;
 
 namespace SydeRex.Tests.Program.Jobs
 {
-    // Jobs 6-8 of issue 12: program the comms device, load its configuration back, program loggers and a HyQ device.
+    // Program the comms device, load its configuration back, program loggers and a HyQ device.
     [Collection("DataFolder")]
     public class ProgramJobTests
     {

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace SydeRex.Tests.Program.Jobs
 {
-    // Jobs 4 and 5 of issue 12: read back from the comms device (Program/Data/readback.txt) by command and on plug-in.
+    // Read back from the comms device (Program/Data/readback.txt) by command and on plug-in.
     [Collection("DataFolder")]
     public class ReadbackJobTests
     {
