@@ -63,10 +63,10 @@ namespace Valmebex.CommsObserver
 
         public static string FindComPortBySerial(uint VID, uint PID, string deviceSerial)
         {
-            USBClass.DeviceProperties temp = default(USBClass.DeviceProperties);
-            if (USBClass.GetUSBDeviceByInstancePath(VID, PID, deviceSerial, ref temp, true, false))
+            USBClass.DeviceProperties properties = default(USBClass.DeviceProperties);
+            if (USBClass.GetUSBDeviceByInstancePath(VID, PID, deviceSerial, ref properties, true, false))
             {
-                return temp.COMPort;
+                return properties.COMPort;
             }
             return string.Empty;
         }
@@ -80,19 +80,19 @@ namespace Valmebex.CommsObserver
         /// </returns>
         public DeviceEventArgs FindCommsModule(uint VID, uint PID)
         {
-            USBClass.DeviceProperties temp = default(USBClass.DeviceProperties);
-            if (USBClass.GetUSBDevice(VID, PID, ref temp, true, false))
+            USBClass.DeviceProperties properties = default(USBClass.DeviceProperties);
+            if (USBClass.GetUSBDevice(VID, PID, ref properties, true, false))
             {
                 // find a matching device serial
-                if (temp.DeviceInstancePath.Contains(VID.ToString("X4"))
-                    && temp.DeviceInstancePath.Contains(PID.ToString("X4")))
+                if (properties.DeviceInstancePath.Contains(VID.ToString("X4"))
+                    && properties.DeviceInstancePath.Contains(PID.ToString("X4")))
                 {
                     // found a device, store values and return them
-                    string[] id = temp.DeviceInstancePath.Split('\\');
+                    string[] id = properties.DeviceInstancePath.Split('\\');
                     if (id.Any())
                     {
                         string deviceSerial = id.Last();
-                        return new DeviceEventArgs { DeviceSerial = deviceSerial, CommsPort = temp.COMPort };
+                        return new DeviceEventArgs { DeviceSerial = deviceSerial, CommsPort = properties.COMPort };
                     }
                 }
             }
@@ -103,14 +103,14 @@ namespace Valmebex.CommsObserver
         public static IEnumerable<DeviceEventArgs> FindCommsModules(uint vid, uint pid)
         {
             List<DeviceEventArgs> results = new List<DeviceEventArgs>();
-            var temp = USBClass.GetUSBDevices(vid, pid, true, false);
+            var devices = USBClass.GetUSBDevices(vid, pid, true, false);
             string vidString = vid.ToString("X4");
             string pidString = pid.ToString("X4");
 
-            if (temp.Count() > 0)
+            if (devices.Count() > 0)
             {
                 // match devices with appropriate vid and pid
-                foreach (USBClass.DeviceProperties properties in temp)
+                foreach (USBClass.DeviceProperties properties in devices)
                 {
                     if (properties.DeviceInstancePath.Contains(vidString)
                         && properties.DeviceInstancePath.Contains(pidString))
@@ -135,11 +135,11 @@ namespace Valmebex.CommsObserver
         /// </summary>
         public static void UsbComPort_USBDeviceAttached(object sender, USBClass.USBDeviceEventArgs e)
         {
-            var s = e.DeviceName.Split('#');
-            if (s.Length > 2)
+            var nameParts = e.DeviceName.Split('#');
+            if (nameParts.Length > 2)
             {
                 // find the serial of the module 
-                string deviceSerial = s[2];
+                string deviceSerial = nameParts[2];
 
                 // forward the event
                 USBDeviceAttached?.Invoke(null, new DeviceEventArgs { DeviceSerial = deviceSerial });
@@ -148,11 +148,11 @@ namespace Valmebex.CommsObserver
 
         public static void UsbComPort_USBDeviceRemoved(object sender, USBClass.USBDeviceEventArgs e)
         {
-            var s = e.DeviceName.Split('#');
-            if (s.Length > 2)
+            var nameParts = e.DeviceName.Split('#');
+            if (nameParts.Length > 2)
             {
                 // find the serial of the module 
-                string deviceSerial = s[2];
+                string deviceSerial = nameParts[2];
                 USBDeviceRemoved?.Invoke(null, new DeviceEventArgs { DeviceSerial = deviceSerial });
             }
         }
