@@ -157,8 +157,7 @@ namespace Valmebex.CommsObserver
                 bytesRead += await Task.Run(() => comport.Read(readBuffer, offset, readBuffer.Length - offset));
             }
             while (bytesRead < buffer_length && !statusLineRegex.IsMatch(Encoding.ASCII.GetString(readBuffer, 0, bytesRead)));
-            byte[] data;
-            data = new byte[bytesRead];
+            byte[] data = new byte[bytesRead];
             Buffer.BlockCopy(readBuffer, 0, data, 0, bytesRead);
             return Encoding.ASCII.GetString(data);
         }
