@@ -10,7 +10,7 @@ namespace Valmebex.CommsObserver
         /// <summary>
         /// Static regex that extracts the status code from *
         /// </summary>
-        private static System.Text.RegularExpressions.Regex statusCodeRegex = new Regex(@"\* *(?<code>\d+)(?<message>.*)");
+        private static Regex statusCodeRegex = new Regex(@"\* *(?<code>\d+)(?<message>.*)");
 
 
         /// <summary>
@@ -228,8 +228,7 @@ namespace Valmebex.CommsObserver
             var match = statusCodeRegex.Match(inputString);
             if (match.Success)
             {
-                var group = match.Groups["code"];
-                result_code = (ResultCodes)Enum.Parse(typeof(ResultCodes), group.Value);
+                result_code = (ResultCodes)Enum.Parse(typeof(ResultCodes), match.Groups["code"].Value);
                 line.Add(statusCodeRegex.Replace(inputString, ""));
                 return true;
             }
