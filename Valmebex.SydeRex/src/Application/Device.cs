@@ -399,7 +399,7 @@ namespace Valmebex.SydeRex.Application
                                         }
                                     }
                                 }
-                                else if ((int)cmd_result.result_code == 999)
+                                else if (cmd_result.result_code == ResultCodes.PC_FAILURE)
                                 {
                                     return false;
                                 }
@@ -416,7 +416,7 @@ namespace Valmebex.SydeRex.Application
                 {
                     Utilities.Log.Message(TAG, "FSDIR Command Failed");
                     Utilities.Log.Message("FSDIR Fail message", cmd_result.ResultDescription());
-                    if ((int)cmd_result.result_code == 999)
+                    if (cmd_result.result_code == ResultCodes.PC_FAILURE)
                     {
                         return false;
                     }
@@ -505,7 +505,7 @@ namespace Valmebex.SydeRex.Application
                 else
                 {
                     Utilities.Log.Message("readback log data", result.ResultDescription());
-                    if ((int)result.result_code == 999)
+                    if (result.result_code == ResultCodes.PC_FAILURE)
                     {
                         return false;
                     }
@@ -1838,7 +1838,7 @@ namespace Valmebex.SydeRex.Application
         /// </summary>
         private void ScanForConnectedDevices()
         {
-            var devices = CommsAdaptor.FindCommsModules(5824u, 1075u);
+            var devices = CommsAdaptor.FindCommsModules(PhocusDevice.PHOCUS3_VID, PhocusDevice.PHOCUS3_PID);
 
             foreach (var comsModule in devices)
             {
@@ -1926,7 +1926,7 @@ namespace Valmebex.SydeRex.Application
         {
             var t = new Task(() =>
             {
-                var port = CommsAdaptor.FindComPortBySerial(5824u, 1075u, e.DeviceSerial);
+                var port = CommsAdaptor.FindComPortBySerial(PhocusDevice.PHOCUS3_VID, PhocusDevice.PHOCUS3_PID, e.DeviceSerial);
 
                 if (!String.IsNullOrWhiteSpace(port))
                 {
