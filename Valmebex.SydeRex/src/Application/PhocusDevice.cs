@@ -117,7 +117,7 @@ namespace Valmebex.SydeRex.Application
                             var bufCom = ((BufferCommand)command);
                             // Buffer commands pass 3200 and their whole buffer container, from
                             // index 0 to its Count, to the comms device.
-                            result = m_Device.ExecuteCommand(cmdText, 3200, bufCom.BufferContainer, 0, bufCom.BufferContainer.Count());
+                            result = m_Device.ExecuteCommand(cmdText, CommsModule.DEFAULT_TIMEOUT_MS, bufCom.BufferContainer, 0, bufCom.BufferContainer.Count());
                         }
                         else result = m_Device.ExecuteCommand(cmdText);
 
@@ -143,7 +143,7 @@ namespace Valmebex.SydeRex.Application
                         // disconnected.
                         if (HasConnection)
                         {
-                            throw new PhocusCommandException("Timed out.", new TimeoutException(string.Format("Command send timed out ({0}) with {1} retries.", 3200, attempts)));
+                            throw new PhocusCommandException("Timed out.", new TimeoutException(string.Format("Command send timed out ({0}) with {1} retries.", CommsModule.DEFAULT_TIMEOUT_MS, attempts)));
                         }
                         throw new DisconnectedException(this);
                     }
