@@ -331,7 +331,7 @@ namespace Valmebex.SydeRex.Application
                                 {
                                     existingLogger.Epoches.Add(new Valmebex.SydeRex.SydeRexDatabase.Epoch()
                                     {
-                                        start_date_time = (DateTime)file.RecTime.Value,
+                                        start_date_time = file.RecTime.Value,
                                         latitude = existingLogger.latitude,
                                         longitude = existingLogger.longitude,
                                         cnv = 0,
@@ -1213,13 +1213,13 @@ namespace Valmebex.SydeRex.Application
                             start_minute = { Value = DBConfig.start_time.Minute },
                             end_hour = { Value = DBConfig.end_time.Hour },
                             end_minute = { Value = DBConfig.end_time.Minute },
-                            tx_interval_secs = { Value = (int)DBConfig.interval }
+                            tx_interval_secs = { Value = DBConfig.interval }
                         };
 
                         // Driveby day configuration
                         var cfgDriveByDays = new Phocus.PhocusCore.Commands.Configuration.CFGWeek("/")
                         {
-                            Day = { Value = (int)DBConfig.days }
+                            Day = { Value = DBConfig.days }
                         };
 
                         cmd_result = connectedDevice.SendCommand(driveby, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
@@ -1500,8 +1500,7 @@ namespace Valmebex.SydeRex.Application
                     DateTime dst_date = ModemConfig.dst_date.Value;
 
                     var sync = new Phocus.PhocusCore.Commands.Configuration.CFGSync("/");
-                    string domain = "api.valmebex.example";
-                    sync.domain.Value = domain;
+                    sync.domain.Value = "api.valmebex.example";
                     sync.dst_adjust.Value = dst_adjust;
                     sync.offset.Value = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours;
                     sync.day.Value = dst_date.Day;
