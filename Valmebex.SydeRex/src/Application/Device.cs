@@ -294,7 +294,7 @@ namespace Valmebex.SydeRex.Application
 
                 // We send FSDir here for the indexes
                 var cmd_result = connectedDevice.QueryCommand(dir);
-                string s = "";
+                string serialTitle = "";
                 if (cmd_result.Success)
                 {
                     // For every file that the logger has
@@ -343,7 +343,7 @@ namespace Valmebex.SydeRex.Application
 
                                 var epoch = existingLogger.Epoches.FirstOrDefault(e => e.start_date_time == file.RecTime.Value);
 
-                                s = existingLogger.SerialTitle;
+                                serialTitle = existingLogger.SerialTitle;
 
                                 // Prepare the CORDUMP command
                                 var cordump = new Phocus.PhocusCore.Commands.Audio.Cordump("/")
@@ -407,7 +407,7 @@ namespace Valmebex.SydeRex.Application
                         }
                         catch (Exception e)
                         {
-                            Utilities.Log.Message("SOUND FILE", s);
+                            Utilities.Log.Message("SOUND FILE", serialTitle);
                             Utilities.Log.Error(TAG, e);
                         }
                     }
@@ -772,64 +772,64 @@ namespace Valmebex.SydeRex.Application
                         }
                     }
 
-                    var comsCfgResult = new Phocus.PhocusCore.Commands.Configuration.CommsConfig(GetCommsVersion(), "/");
+                    var commsCfg = new Phocus.PhocusCore.Commands.Configuration.CommsConfig(GetCommsVersion(), "/");
 
                     // Send as english as default
                     string CultureTitle = System.Globalization.CultureInfo.CurrentCulture.EnglishName;
 
                     if (CultureTitle.StartsWith("English"))
                     {
-                        comsCfgResult.lcd_language.Value = 0;
+                        commsCfg.lcd_language.Value = 0;
                     }
                     else if (CultureTitle.StartsWith("German"))
                     {
-                        comsCfgResult.lcd_language.Value = 5;
+                        commsCfg.lcd_language.Value = 5;
                     }
                     else
                     {
                         // Default = English
-                        comsCfgResult.lcd_language.Value = 0;
+                        commsCfg.lcd_language.Value = 0;
                     }
 
                     var time = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-                    comsCfgResult.timezone_hrs.Value = time.Hours;
-                    comsCfgResult.timezone_mins.Value = time.Minutes;
-                    comsCfgResult.commissioning.Value = CommissionDelay;
+                    commsCfg.timezone_hrs.Value = time.Hours;
+                    commsCfg.timezone_mins.Value = time.Minutes;
+                    commsCfg.commissioning.Value = CommissionDelay;
                     if (CanAutoReadback())
                     {
                         if (AutoReadback)
                         {
-                            comsCfgResult.auto_readback.Value = 3;
+                            commsCfg.auto_readback.Value = 3;
                         }
                         else
                         {
-                            comsCfgResult.auto_readback.Value = 0;
+                            commsCfg.auto_readback.Value = 0;
                         }
                     }
                     else
                     {
-                        comsCfgResult.Fields.RemoveAt(5);
+                        commsCfg.Fields.RemoveAt(5);
                     }
 
                     if (CommissionDelay == 5 && deviceCommissionDelay != 0)
                     {
-                        comsCfgResult.commissioning.Value = deviceCommissionDelay;
+                        commsCfg.commissioning.Value = deviceCommissionDelay;
                     }
 
-                    comsCfgResult.rop.Value = false;
+                    commsCfg.rop.Value = false;
 
                     // gps location locking
-                    comsCfgResult.gps_lock.Value = true;
+                    commsCfg.gps_lock.Value = true;
 
                     if (!CanGPSLock())
                     {
-                        comsCfgResult.Fields.RemoveAt(8);
-                        comsCfgResult.Fields.RemoveAt(8);
+                        commsCfg.Fields.RemoveAt(8);
+                        commsCfg.Fields.RemoveAt(8);
                     }
 
-                    var configCmd = connectedDevice.SendCommand(comsCfgResult, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
+                    var configResult = connectedDevice.SendCommand(commsCfg, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
 
-                    if (!configCmd.Success)
+                    if (!configResult.Success)
                     {
                         result.AddMessage(Properties.Resources.sCommsDevice_Label, Properties.Resources.sCommsConfigFailed);
                     }
@@ -1513,7 +1513,7 @@ namespace Valmebex.SydeRex.Application
                         result.AddMessage(Properties.Resources.sCFGSync, syncResult.result_line);
                     }
 
-                    var cfg_modemResult = new Phocus.PhocusCore.Commands.Configuration.CFGMDM("/")
+                    var cfgModem = new Phocus.PhocusCore.Commands.Configuration.CFGMDM("/")
                     {
                         host_no =
                         {
@@ -1670,7 +1670,7 @@ namespace Valmebex.SydeRex.Application
                     }
 
 
-                    var cfgModemResult = connectedDevice.SendCommand(cfg_modemResult, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
+                    var cfgModemResult = connectedDevice.SendCommand(cfgModem, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
                     var scheduleResult = connectedDevice.SendCommand(schedule, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
                     var retryResult = connectedDevice.SendCommand(retry, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
 
