@@ -294,7 +294,7 @@ namespace Valmebex.SydeRex.Application
 
                 // We send FSDir here for the indexes
                 var cmd_result = connectedDevice.QueryCommand(dir);
-                string s = "";
+                string serialTitle = "";
                 if (cmd_result.Success)
                 {
                     // For every file that the logger has
@@ -331,7 +331,7 @@ namespace Valmebex.SydeRex.Application
                                 {
                                     existingLogger.Epoches.Add(new Valmebex.SydeRex.SydeRexDatabase.Epoch()
                                     {
-                                        start_date_time = (DateTime)file.RecTime.Value,
+                                        start_date_time = file.RecTime.Value,
                                         latitude = existingLogger.latitude,
                                         longitude = existingLogger.longitude,
                                         cnv = 0,
@@ -343,7 +343,7 @@ namespace Valmebex.SydeRex.Application
 
                                 var epoch = existingLogger.Epoches.FirstOrDefault(e => e.start_date_time == file.RecTime.Value);
 
-                                s = existingLogger.SerialTitle;
+                                serialTitle = existingLogger.SerialTitle;
 
                                 // Prepare the CORDUMP command
                                 var cordump = new Phocus.PhocusCore.Commands.Audio.Cordump("/")
@@ -399,7 +399,7 @@ namespace Valmebex.SydeRex.Application
                                         }
                                     }
                                 }
-                                else if ((int)cmd_result.result_code == 999)
+                                else if (cmd_result.result_code == ResultCodes.PC_FAILURE)
                                 {
                                     return false;
                                 }
@@ -407,7 +407,7 @@ namespace Valmebex.SydeRex.Application
                         }
                         catch (Exception e)
                         {
-                            Utilities.Log.Message("SOUND FILE", s);
+                            Utilities.Log.Message("SOUND FILE", serialTitle);
                             Utilities.Log.Error(TAG, e);
                         }
                     }
@@ -416,7 +416,7 @@ namespace Valmebex.SydeRex.Application
                 {
                     Utilities.Log.Message(TAG, "FSDIR Command Failed");
                     Utilities.Log.Message("FSDIR Fail message", cmd_result.ResultDescription());
-                    if ((int)cmd_result.result_code == 999)
+                    if (cmd_result.result_code == ResultCodes.PC_FAILURE)
                     {
                         return false;
                     }
@@ -505,7 +505,7 @@ namespace Valmebex.SydeRex.Application
                 else
                 {
                     Utilities.Log.Message("readback log data", result.ResultDescription());
-                    if ((int)result.result_code == 999)
+                    if (result.result_code == ResultCodes.PC_FAILURE)
                     {
                         return false;
                     }
@@ -772,64 +772,64 @@ namespace Valmebex.SydeRex.Application
                         }
                     }
 
-                    var comsCfgResult = new Phocus.PhocusCore.Commands.Configuration.CommsConfig(GetCommsVersion(), "/");
+                    var commsCfg = new Phocus.PhocusCore.Commands.Configuration.CommsConfig(GetCommsVersion(), "/");
 
                     // Send as english as default
                     string CultureTitle = System.Globalization.CultureInfo.CurrentCulture.EnglishName;
 
                     if (CultureTitle.StartsWith("English"))
                     {
-                        comsCfgResult.lcd_language.Value = 0;
+                        commsCfg.lcd_language.Value = 0;
                     }
                     else if (CultureTitle.StartsWith("German"))
                     {
-                        comsCfgResult.lcd_language.Value = 5;
+                        commsCfg.lcd_language.Value = 5;
                     }
                     else
                     {
                         // Default = English
-                        comsCfgResult.lcd_language.Value = 0;
+                        commsCfg.lcd_language.Value = 0;
                     }
 
                     var time = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-                    comsCfgResult.timezone_hrs.Value = time.Hours;
-                    comsCfgResult.timezone_mins.Value = time.Minutes;
-                    comsCfgResult.commissioning.Value = CommissionDelay;
+                    commsCfg.timezone_hrs.Value = time.Hours;
+                    commsCfg.timezone_mins.Value = time.Minutes;
+                    commsCfg.commissioning.Value = CommissionDelay;
                     if (CanAutoReadback())
                     {
                         if (AutoReadback)
                         {
-                            comsCfgResult.auto_readback.Value = 3;
+                            commsCfg.auto_readback.Value = 3;
                         }
                         else
                         {
-                            comsCfgResult.auto_readback.Value = 0;
+                            commsCfg.auto_readback.Value = 0;
                         }
                     }
                     else
                     {
-                        comsCfgResult.Fields.RemoveAt(5);
+                        commsCfg.Fields.RemoveAt(5);
                     }
 
                     if (CommissionDelay == 5 && deviceCommissionDelay != 0)
                     {
-                        comsCfgResult.commissioning.Value = deviceCommissionDelay;
+                        commsCfg.commissioning.Value = deviceCommissionDelay;
                     }
 
-                    comsCfgResult.rop.Value = false;
+                    commsCfg.rop.Value = false;
 
                     // gps location locking
-                    comsCfgResult.gps_lock.Value = true;
+                    commsCfg.gps_lock.Value = true;
 
                     if (!CanGPSLock())
                     {
-                        comsCfgResult.Fields.RemoveAt(8);
-                        comsCfgResult.Fields.RemoveAt(8);
+                        commsCfg.Fields.RemoveAt(8);
+                        commsCfg.Fields.RemoveAt(8);
                     }
 
-                    var configCmd = connectedDevice.SendCommand(comsCfgResult, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
+                    var configResult = connectedDevice.SendCommand(commsCfg, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
 
-                    if (!configCmd.Success)
+                    if (!configResult.Success)
                     {
                         result.AddMessage(Properties.Resources.sCommsDevice_Label, Properties.Resources.sCommsConfigFailed);
                     }
@@ -1213,13 +1213,13 @@ namespace Valmebex.SydeRex.Application
                             start_minute = { Value = DBConfig.start_time.Minute },
                             end_hour = { Value = DBConfig.end_time.Hour },
                             end_minute = { Value = DBConfig.end_time.Minute },
-                            tx_interval_secs = { Value = (int)DBConfig.interval }
+                            tx_interval_secs = { Value = DBConfig.interval }
                         };
 
                         // Driveby day configuration
                         var cfgDriveByDays = new Phocus.PhocusCore.Commands.Configuration.CFGWeek("/")
                         {
-                            Day = { Value = (int)DBConfig.days }
+                            Day = { Value = DBConfig.days }
                         };
 
                         cmd_result = connectedDevice.SendCommand(driveby, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
@@ -1500,8 +1500,7 @@ namespace Valmebex.SydeRex.Application
                     DateTime dst_date = ModemConfig.dst_date.Value;
 
                     var sync = new Phocus.PhocusCore.Commands.Configuration.CFGSync("/");
-                    string domain = "api.valmebex.example";
-                    sync.domain.Value = domain;
+                    sync.domain.Value = "api.valmebex.example";
                     sync.dst_adjust.Value = dst_adjust;
                     sync.offset.Value = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours;
                     sync.day.Value = dst_date.Day;
@@ -1514,7 +1513,7 @@ namespace Valmebex.SydeRex.Application
                         result.AddMessage(Properties.Resources.sCFGSync, syncResult.result_line);
                     }
 
-                    var cfg_modemResult = new Phocus.PhocusCore.Commands.Configuration.CFGMDM("/")
+                    var cfgModem = new Phocus.PhocusCore.Commands.Configuration.CFGMDM("/")
                     {
                         host_no =
                         {
@@ -1671,7 +1670,7 @@ namespace Valmebex.SydeRex.Application
                     }
 
 
-                    var cfgModemResult = connectedDevice.SendCommand(cfg_modemResult, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
+                    var cfgModemResult = connectedDevice.SendCommand(cfgModem, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
                     var scheduleResult = connectedDevice.SendCommand(schedule, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
                     var retryResult = connectedDevice.SendCommand(retry, Phocus.PhocusCore.Commands.PhocusCommand.CommandFormat.Serial);
 
@@ -1838,7 +1837,7 @@ namespace Valmebex.SydeRex.Application
         /// </summary>
         private void ScanForConnectedDevices()
         {
-            var devices = CommsAdaptor.FindCommsModules(5824u, 1075u);
+            var devices = CommsAdaptor.FindCommsModules(PhocusDevice.PHOCUS3_VID, PhocusDevice.PHOCUS3_PID);
 
             foreach (var comsModule in devices)
             {
@@ -1926,7 +1925,7 @@ namespace Valmebex.SydeRex.Application
         {
             var t = new Task(() =>
             {
-                var port = CommsAdaptor.FindComPortBySerial(5824u, 1075u, e.DeviceSerial);
+                var port = CommsAdaptor.FindComPortBySerial(PhocusDevice.PHOCUS3_VID, PhocusDevice.PHOCUS3_PID, e.DeviceSerial);
 
                 if (!String.IsNullOrWhiteSpace(port))
                 {
