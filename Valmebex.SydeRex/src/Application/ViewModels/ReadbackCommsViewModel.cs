@@ -12,6 +12,7 @@ using Log = Valmebex.Utilities.Log;
 using Valmebex.SydeRex.Properties;
 using Valmebex.Data;
 using Valmebex.SydeRex.Foundation;
+using Valmebex.CommsObserver;
 
 namespace Valmebex.SydeRex.Application.ViewModels
 {
@@ -450,9 +451,9 @@ namespace Valmebex.SydeRex.Application.ViewModels
                              var result = Device.ReadBack(loggerSerials, false);
                              if (result.Success)
                              {
-                                 switch ((int)Device.ReadBackResultsCode)
+                                 switch (Device.ReadBackResultsCode)
                                  {
-                                     case 200:
+                                     case ResultCodes.OK:
                                          Log.Message(TAG, "Readback Success");
                                          FailedMessageList.Add(Resources.sReadbackSuccess);
                                          BatchContext.UpdateLoggerList();
@@ -483,9 +484,9 @@ namespace Valmebex.SydeRex.Application.ViewModels
                                          FailedMessageList.Add(Resources.
                                                                sReadbackFailedLoggers);
                                      }
-                                     foreach (var strings in result.Messages)
+                                     foreach (var message in result.Messages)
                                      {
-                                         var failureMessages = $"{strings.Key}: {strings.Value}";
+                                         var failureMessages = $"{message.Key}: {message.Value}";
                                          FailedMessageList.Add(failureMessages);
                                          Log.Message("Readback failed for logger: ", failureMessages);
                                      }
@@ -543,13 +544,12 @@ namespace Valmebex.SydeRex.Application.ViewModels
                                  }
                                  Mediator.PostMessage(MessageKeys.StartProcess, new Action(Device.CancelReadback));
                                  Mediator.PostMessage(MessageKeys.CannotUpdateDataPath);
-                                 RoutineResult result = new RoutineResult();
-                                 result = Device.ReadBack(loggerSerials, false);
+                                 RoutineResult result = Device.ReadBack(loggerSerials, false);
                                  if (result.Success)
                                  {
-                                     switch ((int)Device.ReadBackResultsCode)
+                                     switch (Device.ReadBackResultsCode)
                                      {
-                                         case 200:
+                                         case ResultCodes.OK:
                                              Log.Message(TAG, "Readback Success");
                                              FailedMessageList.Add(Resources.sReadbackSuccess);
                                              BatchContext.UpdateLoggerList();
@@ -568,9 +568,9 @@ namespace Valmebex.SydeRex.Application.ViewModels
                                      if (result.HasMessages)
                                      {
                                          FailedMessageList.Add(Resources.sReadbackFailedLoggers);
-                                         foreach (var strings in result.Messages)
+                                         foreach (var message in result.Messages)
                                          {
-                                             var failureMessages = $"{strings.Key}: {strings.Value}";
+                                             var failureMessages = $"{message.Key}: {message.Value}";
                                              FailedMessageList.Add(failureMessages);
                                              Log.Message("Readback failed for logger: ", failureMessages);
                                          }
