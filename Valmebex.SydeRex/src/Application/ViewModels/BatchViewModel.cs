@@ -21,7 +21,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
 		private ContextCollection<LoggerViewModel> m_LoggerCollection;
 		private ContextCollection<LoggerViewModel> m_SelectedBatchLoggers;
 		private ContextCollection<LoggerViewModel> m_FoundLoggerCollection;
-		private ContextCollection<LoggerViewModel> m_LC1;
+		private ContextCollection<LoggerViewModel> m_FoundLoggerCollectionCopy;
 		private BatchDetail m_SelectedBatch;
 		private bool m_Toast;
 		private bool m_DeviceConnected;
@@ -51,7 +51,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
 			BatchCollection = new ContextCollection<BatchDetail>(context);
 			LoggerCollection = new ContextCollection<LoggerViewModel>(context);
 			FoundLoggerCollection = new ContextCollection<LoggerViewModel>(context);
-			LC1 = new ContextCollection<LoggerViewModel>(context);
+			FoundLoggerCollectionCopy = new ContextCollection<LoggerViewModel>(context);
 
 			BatchCollection = new ContextCollection<BatchDetail>(context);
 			ScanForLoggersCommand = new CommandViewModel
@@ -180,13 +180,13 @@ namespace Valmebex.SydeRex.Application.ViewModels
 		/// Get the copy of the found logger collection
 		/// </summary>
 		/// <remarks></remarks>
-		public ContextCollection<LoggerViewModel> LC1
+		public ContextCollection<LoggerViewModel> FoundLoggerCollectionCopy
 		{
-			get { return m_LC1; }
+			get { return m_FoundLoggerCollectionCopy; }
 			set
 			{
-				m_LC1 = value;
-				OnPropertyChanged(() => LC1);
+				m_FoundLoggerCollectionCopy = value;
+				OnPropertyChanged(() => FoundLoggerCollectionCopy);
 			}
 		}
 
@@ -370,9 +370,9 @@ namespace Valmebex.SydeRex.Application.ViewModels
 			BatchCollection.Clear();
 			BatchCollection.Add(new BatchDetail() { description = Properties.Resources.sSelectBatchLabel, batch_id = long.MinValue });
 			BatchCollection.Add(new BatchDetail() { description = Properties.Resources.sCreateNewBatch, batch_id = -1 });
-			using (SydeRexEntities conetxt = DbAdapter.GetNewAdapter())
+			using (SydeRexEntities context = DbAdapter.GetNewAdapter())
 			{
-				BatchCollection.AddRange(conetxt.BatchDetails.Include("Loggers"));
+				BatchCollection.AddRange(context.BatchDetails.Include("Loggers"));
 			}
 
             int groupID = -1;
@@ -410,12 +410,12 @@ namespace Valmebex.SydeRex.Application.ViewModels
 				NewLoggers = NewLoggers.OrderBy(i => i.Serial).ToList();
 				FoundLoggerCollection.AddRange(NewLoggers);
 			}
-			LC1.AddRange(FoundLoggerCollection);
+			FoundLoggerCollectionCopy.AddRange(FoundLoggerCollection);
 		}
 
 		public void UpdateLoggerList()
 		{
-			LC1.Clear();
+			FoundLoggerCollectionCopy.Clear();
 			FoundLoggerCollection.Clear();
 			GetDatabaseLoggers();
 		}
@@ -434,7 +434,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
 						Mediator.PostMessage<Toast>(MessageKeys.ShowToast, new Toast() { DisplayName = "Scanning" });
 						List<LoggerViewModel> newLoggers = new List<LoggerViewModel>();
 						FoundLoggerCollection.Clear();
-						LC1.Clear();
+						FoundLoggerCollectionCopy.Clear();
 						var entries = Device.VisibleLoggers();
 						if (entries.Count() > 0)
 						{
@@ -471,7 +471,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
 								}								
 							}
 						}
-						LC1.AddRange(FoundLoggerCollection);
+						FoundLoggerCollectionCopy.AddRange(FoundLoggerCollection);
 					}
 					catch(Exception ex)
 					{
