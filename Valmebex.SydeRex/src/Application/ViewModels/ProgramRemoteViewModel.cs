@@ -36,9 +36,9 @@ namespace Valmebex.SydeRex.Application.ViewModels
                 Mediator.PostMessage(MessageKeys.CannotUpdateDataPath);
                 RoutineResult result = new RoutineResult();
 
-                List<int> AddressMap = new List<int>();
+                List<int> loggerSerials = new List<int>();
  
-                CommsProgramSuccess = Routine.Program(AddressMap, config, ref result);
+                CommsProgramSuccess = Routine.Program(loggerSerials, config, ref result);
 
 
                 if (CommsProgramSuccess)

@@ -29,7 +29,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
         private bool m_ModemMode;
         private bool m_AutoReadback;
         private bool m_CanAuto;
-        private bool m_DisplayModemo;
+        private bool m_DisplayModem;
         private bool m_CanDeleteConfig;
         private bool CreatingNewConfig;
         private ModemViewModel m_ModemVM;
@@ -51,7 +51,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
         private DateTime m_DurationDate;
         private TimeSpan m_DurationTimespan;
         private int m_SecondsPerHistogram;
-        private bool m_programCommsMessage;
+        private bool m_ProgramSuccess;
         private bool m_CommsProgramSuccess;
         private string m_ProgramStatusMessage;
         private bool m_DisplayCommsStatus;
@@ -89,7 +89,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
                 //populate Main form fields
                 try
                 {
-                    Int64 configID = (Int64)value.guid;
+                    Int64 configID = value.guid;
 
                     if (value.guid == -1)
                     {
@@ -290,11 +290,11 @@ namespace Valmebex.SydeRex.Application.ViewModels
         {
             get
             {
-                return m_DisplayModemo;
+                return m_DisplayModem;
             }
             set
             {
-                m_DisplayModemo = value;
+                m_DisplayModem = value;
                 this.OnPropertyChanged(() => DisplayModem);
             }
         }
@@ -420,7 +420,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
 
                 if ((this.ModemVM != null) && (this.ModemVM.ModemEnabled))
                 {
-                    max_time = DEFAULT_THRESHOLD;
+                    max_time = 20;
                 }
                 else
                 { //Not sure why these are different..must be due to summer time changes.
@@ -558,11 +558,11 @@ namespace Valmebex.SydeRex.Application.ViewModels
         {
             get
             {
-                return m_programCommsMessage;
+                return m_ProgramSuccess;
             }
             set
             {
-                m_programCommsMessage = value;
+                m_ProgramSuccess = value;
                 this.OnPropertyChanged(() => ProgramSuccess);
             }
         }
@@ -733,8 +733,8 @@ namespace Valmebex.SydeRex.Application.ViewModels
                 try
                 {
                     RoutineResult r = new RoutineResult();
-                    List<int> groups = new List<int>();
-                    this.CommsProgramSuccess = Routine.Program(groups, config, ref r);
+                    List<int> loggerSerials = new List<int>();
+                    this.CommsProgramSuccess = Routine.Program(loggerSerials, config, ref r);
                     IsBusy = false;
                     if (CommsProgramSuccess)
                     {
@@ -792,7 +792,6 @@ namespace Valmebex.SydeRex.Application.ViewModels
             {
                 this.ConfigNameError = false;
                 Configuration config = null;
-                int d = 900;
 
                 //generate a new GUID that will always be unique
                 Random rnd = new Random();
@@ -802,7 +801,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
                 {
                     name = ConfigName,
                     guid = Rvalue,// This should be unique enough
-                    duration = d,
+                    duration = 900,
                     max_seconds_histogram = this.SecondsPerHistogram,
                     auto_readback = this.AutoReadback,
                     survey_mode = false,
