@@ -51,8 +51,8 @@ namespace Valmebex.SydeRex.Application.ViewModels
             Commands = commands.ToArray();
         }
 
-        public DialogViewModel(DialogCommand commands)
-            : this(new DialogCommand[] { commands })
+        public DialogViewModel(DialogCommand command)
+            : this(new DialogCommand[] { command })
         {
         }
 

@@ -126,7 +126,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
             {
                 m_intervalSeconds = value;
                 if (m_intervalSeconds < 2) m_intervalSeconds = 2;
-                if (m_intervalSeconds > 59) m_intervalSeconds = 59; ;
+                if (m_intervalSeconds > 59) m_intervalSeconds = 59;
                 OnPropertyChanged(() => IntervalSeconds);
             }
         }
@@ -176,7 +176,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
 
                 DriveByStartTime = m_SelectedDriveBy.start_time;
                 DriveByEndTime = m_SelectedDriveBy.end_time;
-                IntervalSeconds = (Int32)m_SelectedDriveBy.interval;
+                IntervalSeconds = m_SelectedDriveBy.interval;
 
                 var days = Convert.ToString(m_SelectedDriveBy.days, 2).PadLeft(7, '0').Select(c => Byte.Parse(c.ToString())).ToArray();
                 DriveByDays = new Dictionary<string, int>();

@@ -201,8 +201,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
 
             CommsDevice = new RelayCommand(p =>
                 {
-                    var wnd = ReadbackCommsViewModel.GetPage(m_context);
-                    Nav.Service.NavigateTo(wnd, true);
+                    Nav.Service.NavigateTo(ReadbackCommsViewModel.GetPage(m_context), true);
                 });
 
             About = new RelayCommand(p =>

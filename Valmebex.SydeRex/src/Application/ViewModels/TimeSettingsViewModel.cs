@@ -94,10 +94,8 @@ namespace Valmebex.SydeRex.Application.ViewModels
         {
             TimeZoneText = TimeZone.CurrentTimeZone.StandardName;
 
-            var tz = TimeZone.CurrentTimeZone;
-            var currentDst = tz.GetDaylightChanges(DateTime.Now.Year);
-            var tz2 = TimeZone.CurrentTimeZone;
-            var nextDst = tz2.GetDaylightChanges(DateTime.Now.AddYears(1).Year);
+            var currentDst = TimeZone.CurrentTimeZone.GetDaylightChanges(DateTime.Now.Year);
+            var nextDst = TimeZone.CurrentTimeZone.GetDaylightChanges(DateTime.Now.AddYears(1).Year);
 
 
             var dstDates = new List<DateTime>
