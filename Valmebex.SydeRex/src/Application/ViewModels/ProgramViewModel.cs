@@ -420,7 +420,7 @@ namespace Valmebex.SydeRex.Application.ViewModels
 
                 if ((this.ModemVM != null) && (this.ModemVM.ModemEnabled))
                 {
-                    max_time = 20;
+                    max_time = DEFAULT_THRESHOLD;
                 }
                 else
                 { //Not sure why these are different..must be due to summer time changes.
