@@ -299,7 +299,7 @@ namespace Valmebex.Data
 
         public static double ConvertUnits( double mReading, UnitsEnum eCurrentUnits, UnitsEnum eNewUnits )
         {
-            if ( mReading == -9999.99 )
+            if ( mReading == LoggingFunction.NO_VALUE )
                     return mReading; // Don't convert this value.
 
             return Convert.ToDouble( ConvertUnits( Convert.ToDecimal( mReading ), eCurrentUnits, eNewUnits ) );
@@ -313,7 +313,7 @@ namespace Valmebex.Data
 
         public static decimal ConvertUnits( decimal mReading, UnitsEnum eCurrentUnits, UnitsEnum eNewUnits )
         {
-            if ( mReading == Convert.ToDecimal(-9999.99) ) return mReading; // Don't convert this value.
+            if ( mReading == Convert.ToDecimal(LoggingFunction.NO_VALUE) ) return mReading; // Don't convert this value.
 
             return ConvertUnits( new decimal[] { mReading }, eCurrentUnits, eNewUnits ).First();
         }
@@ -342,7 +342,7 @@ namespace Valmebex.Data
                 // Watch out for "no reading" values (-9999.99):
                 return mReading.Select( p =>
                     {
-                        if( p == Convert.ToDecimal( -9999.99 ) )
+                        if( p == Convert.ToDecimal( LoggingFunction.NO_VALUE ) )
                             return p;
                         else
                             return matchGroup.ConvertUnits( p, eCurrentUnits, eNewUnits );
