@@ -327,11 +327,11 @@ namespace Valmebex.Data
 
             //  Iterate through the unit types. Look for the one that has both the current units and the
             //  units that we want to change to.  This will be our unit conversion group.
-            foreach (UnitGroup UnitGroup in UnitGroups)
+            foreach (UnitGroup group in UnitGroups)
             {
-                if ( UnitGroup.IsConvertable( eCurrentUnits ) && UnitGroup.IsConvertable( eNewUnits ) )
+                if ( group.IsConvertable( eCurrentUnits ) && group.IsConvertable( eNewUnits ) )
                 {
-                    matchGroup = UnitGroup;
+                    matchGroup = group;
                     break;
                 }
             }
@@ -431,13 +431,13 @@ namespace Valmebex.Data
 
         public static string GetDescription( UnitsEnum eDataUnits, CultureInfo culture )
         {
-            string tmp = Language.ResourceManager.GetString( String.Format( "sUnit_{0}", eDataUnits.ToString() ) , culture);
+            string description = Language.ResourceManager.GetString( String.Format( "sUnit_{0}", eDataUnits.ToString() ) , culture);
 
-            if( tmp == null )
+            if( description == null )
             {
                 return ( "<" + eDataUnits.ToString() + ">" );
             }
-            return tmp;
+            return description;
         }
 
         /// <summary>
@@ -511,12 +511,12 @@ namespace Valmebex.Data
         {
             if ( obj is Unit )
             {
-                Unit _compare_ = obj as Unit;
+                Unit other = obj as Unit;
 
-                if ( this.Enum == _compare_.Enum ) return 0;
+                if ( this.Enum == other.Enum ) return 0;
                 else
                 {
-                    if ( this.Enum > _compare_.Enum ) return 1;
+                    if ( this.Enum > other.Enum ) return 1;
                     else return -1;
                 }
             }
