@@ -12,20 +12,20 @@ namespace Valmebex.Data
 {
 	public class DataType
 	{
-		DataTypeEnum m_DateTypeEnum = DataTypeEnum.Unknown;
+		DataTypeEnum m_DataTypeEnum = DataTypeEnum.Unknown;
 
 		//	constructors
 		public DataType(DataTypeEnum value)
 		{
-			m_DateTypeEnum = value;
+			m_DataTypeEnum = value;
 		}
 		public DataType() : this(DataTypeEnum.Unknown) { }
 
 		//	properties
 		public DataTypeEnum Value
 		{
-			get { return m_DateTypeEnum; }
-			set { m_DateTypeEnum = value; }
+			get { return m_DataTypeEnum; }
+			set { m_DataTypeEnum = value; }
 		}
 		public String Description { get { return GetDescription(Value); } }
 
@@ -40,20 +40,20 @@ namespace Valmebex.Data
 		}
 		private static String GetDescription(DataTypeEnum value, System.Globalization.CultureInfo culture)
 		{
-			String key = Language.ResourceManager.GetString(String.Format("sDatatype_{0}", value.ToString()), culture);
-			if (String.IsNullOrEmpty(key))
+			String description = Language.ResourceManager.GetString(String.Format("sDatatype_{0}", value.ToString()), culture);
+			if (String.IsNullOrEmpty(description))
 			{
 				// When no resource text exists, the name is shown uppercased in angle brackets, so
 				// Unknown becomes "<UNKNOWN>".
 				return "<" + value.ToString().ToUpper() + ">";
 			}
-			else return key;
+			else return description;
 		}
 
 		//	implicit conversion operators
 		public static implicit operator DataTypeEnum(DataType value)
 		{
-			return value.m_DateTypeEnum;
+			return value.m_DataTypeEnum;
 		}
 		public static implicit operator DataType(DataTypeEnum value)
 		{
