@@ -11,8 +11,7 @@ namespace Valmebex.Data
     {
         public static LoggingFunction FindLoggingFunction(this IDBAdapter adapter, Site parentSite, string channelIndex, DataTypeEnum dataType, ReadingsTypeEnum readingType)
         {
-            LoggingFunction lf = adapter.GetLoggingFunctions(parentSite.ID).FirstOrDefault(p => p.DataTypeIndex == dataType && p.ReadingsType == readingType && p.ChannelIndex.ToLower() == channelIndex.ToLower());
-            return lf;
+            return adapter.GetLoggingFunctions(parentSite.ID).FirstOrDefault(p => p.DataTypeIndex == dataType && p.ReadingsType == readingType && p.ChannelIndex.ToLower() == channelIndex.ToLower());
         }
     }
 }

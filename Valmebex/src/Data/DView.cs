@@ -72,8 +72,7 @@ namespace Valmebex.Data
                                     if (curReading != null)
                                     {
                                         double doubleCurReading = (double)curReading;
-                                        double calcReading = Unit.ConvertUnits(doubleCurReading, function.UnitsIndex, UnitsEnum.KilogramsPerCentimetreSquared);
-                                        function.DataList[i].Value = (double?)calcReading;
+                                        function.DataList[i].Value = Unit.ConvertUnits(doubleCurReading, function.UnitsIndex, UnitsEnum.KilogramsPerCentimetreSquared);
                                     }
                                 }
                                 break;

@@ -130,10 +130,9 @@ namespace Valmebex.Data
 			}
 			// The later start and the earlier end form the intersection: 1–5 and 4–9 give 4–5, and
 			// ranges that only touch give a zero-length range.
-			DateRange newRange = new DateRange(
+			return new DateRange(
 			this.m_Start > dateRange.m_Start ? this.m_Start : dateRange.m_Start,
 			this.m_End < dateRange.m_End ? this.m_End : dateRange.m_End);
-			return newRange;
 		}
 
 		#region Static Methods

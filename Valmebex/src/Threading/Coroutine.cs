@@ -64,8 +64,7 @@ namespace Valmebex.Threading
 
 		public static ISubroutine Get(Action action, SynchronizationContext syncContext)
 		{
-			Subroutine sr = new Subroutine(action) { IsSynchronised = syncContext != null, SyncContext = syncContext };
-			return sr;
+			return new Subroutine(action) { IsSynchronised = syncContext != null, SyncContext = syncContext };
 		}
 	}
 
