@@ -257,8 +257,6 @@ namespace Valmebex.Utilities
 		{
 			lock (writeLock)
 			{
-				String timestamp = null;
-
 				if (LogFile == null) return;
 
 				try
@@ -282,7 +280,7 @@ namespace Valmebex.Utilities
 					{
 						using (StreamWriter writer = new StreamWriter(fStream))
 						{
-							writer.WriteLine(timestamp = String.Format(">{0}\t{1}", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.ffff", CultureInfo.InvariantCulture), message));
+							writer.WriteLine(String.Format(">{0}\t{1}", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.ffff", CultureInfo.InvariantCulture), message));
 						}
 					}
 				}
