@@ -678,10 +678,10 @@ namespace Valmebex.Phocus.PhocusCore.Commands
                     {
                         if (commandResult.TryGetValue(i.ToString(), out value))
                         {
-                            string[] _stationPara = value.Split(',');
+                            string[] stationData = value.Split(',');
 
-                            string bsic = _stationPara[1]; // (BSIC)
-                            int rssi = Int32.Parse(_stationPara[3]);  // (RSSI)
+                            string bsic = stationData[1]; // (BSIC)
+                            int rssi = Int32.Parse(stationData[3]);  // (RSSI)
 
                             try
                             {
