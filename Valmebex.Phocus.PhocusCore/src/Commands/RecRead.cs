@@ -1013,7 +1013,7 @@ namespace Valmebex.Phocus.PhocusCore.Commands
             int lineDegree = (int)degreesAngle / 100;
             float angleMinSec = (degreesAngle % 100);
 
-            return (float)(lineDegree + (angleMinSec / 60));
+            return lineDegree + (angleMinSec / 60);
         }
 
         /// <summary>
