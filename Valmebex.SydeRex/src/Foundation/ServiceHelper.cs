@@ -101,7 +101,7 @@ namespace Valmebex.SydeRex.Foundation
 
         public static DeploymentRecord Convert(PhocusServiceClient.DeploymentDataTransfer DeployToConvert)
         {
-            var DepoymentToReturn = new DeploymentRecord()
+            return new DeploymentRecord()
             {
                 battery_remain = DeployToConvert.battery_remain,
                 battery_voltage = DeployToConvert.battery_voltage,
@@ -110,7 +110,6 @@ namespace Valmebex.SydeRex.Foundation
                 temperature = DeployToConvert.temperature,
                 timestamp = DeployToConvert.timestamp
             };
-            return DepoymentToReturn;
         }
 
         public static PhocusServiceClient.LoggerDataTransfer Convert(SydeRexDatabase.Logger LoggerToConvert, Guid UserID)
@@ -228,7 +227,7 @@ namespace Valmebex.SydeRex.Foundation
             SentConfig.name = ConfigToConvert.name;
             SentConfig.noiseSeconds = (byte)ConfigToConvert.max_seconds_histogram;
             SentConfig.surveyMode = ConfigToConvert.survey_mode.Value;
-            SentConfig.Threshold = (int)ConfigToConvert.threshold.Value;
+            SentConfig.Threshold = ConfigToConvert.threshold.Value;
             SentConfig.user_id = UserID;
             if (ConfigToConvert.EpochConfigurations != null)
             {
@@ -247,11 +246,10 @@ namespace Valmebex.SydeRex.Foundation
 
         public static EpcohConfigDataTransfer Convert(EpochConfiguration EpochConfigToConvert)
         {
-            var EpochConfigToReturn = new EpcohConfigDataTransfer()
+            return new EpcohConfigDataTransfer()
             {
                 startTime = EpochConfigToConvert.start_time.Value
             };
-            return EpochConfigToReturn;
         }
 
         public static BroadcastConfigDataTransfer Convert(BroadcastConfiguration BroadcastConfigToConvert)
@@ -383,7 +381,7 @@ namespace Valmebex.SydeRex.Foundation
 
         public static string Upload(PhocusServiceClient.LoggerDataTransfer model)
         {
-            var json = new JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Serialize(model).ToString();
+            var json = new JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Serialize(model);
             var _request = (HttpWebRequest)WebRequest.Create(URL);
 
             var data = Encoding.UTF8.GetBytes(json);
@@ -442,8 +440,7 @@ namespace Valmebex.SydeRex.Foundation
                 // Clean up the streams.
                 response.Close();
                 sr.Close();
-                var logger = new JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<PhocusServiceClient.LoggerDataTransfer>(responseFromServer);
-                return logger;
+                return new JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue }.Deserialize<PhocusServiceClient.LoggerDataTransfer>(responseFromServer);
             }
             catch (Exception e)
             {
@@ -479,8 +476,7 @@ namespace Valmebex.SydeRex.Foundation
                 sr.Close();
                 var serializer = new JavaScriptSerializer();
                 serializer.MaxJsonLength = Int32.MaxValue;
-                var loggers = serializer.Deserialize<List<LoggerDataTransfer>>(responseFromServer);
-                return loggers;
+                return serializer.Deserialize<List<LoggerDataTransfer>>(responseFromServer);
             }
             catch (Exception e)
             {
