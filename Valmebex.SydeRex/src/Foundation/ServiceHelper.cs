@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading;
 using System.Web.Script.Serialization;
 
 namespace Valmebex.SydeRex.Foundation
@@ -309,7 +310,7 @@ namespace Valmebex.SydeRex.Foundation
             _request.Credentials = CredentialCache.DefaultCredentials;
             // Set the Method property on the request object to GET.
             _request.Method = "GET";
-            _request.Timeout = -1;
+            _request.Timeout = Timeout.Infinite;
 
             _request = CheckProxy(_request);
             try
@@ -387,7 +388,7 @@ namespace Valmebex.SydeRex.Foundation
             var data = Encoding.UTF8.GetBytes(json);
             _request.Method = "POST";
             _request.ContentType = "application/json";
-            _request.Timeout = -1;
+            _request.Timeout = Timeout.Infinite;
 
             _request = CheckProxy(_request);
 
@@ -426,7 +427,7 @@ namespace Valmebex.SydeRex.Foundation
             _request.Credentials = CredentialCache.DefaultCredentials;
             _request.Accept = "application/json";
             _request.Method = "GET";
-            _request.Timeout = -1;
+            _request.Timeout = Timeout.Infinite;
             _request = CheckProxy(_request);
 
             try
@@ -460,7 +461,7 @@ namespace Valmebex.SydeRex.Foundation
             _request.Credentials = CredentialCache.DefaultCredentials;
             _request.Accept = "application/json";
             _request.Method = "GET";
-            _request.Timeout = -1;
+            _request.Timeout = Timeout.Infinite;
             _request = CheckProxy(_request);
 
             try
