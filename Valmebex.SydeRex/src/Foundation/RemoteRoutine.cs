@@ -63,11 +63,7 @@ namespace Valmebex.SydeRex.Foundation
                                 // reports the configuration by name and no logger is tried.
                                 ConfigDataTransfer configLogger = ServiceHelper.Convert(config, userId);
 
-                                List<int> loggers;
-
-                                loggers = LoggerSerials;
-
-                                foreach (int logger in loggers)
+                                foreach (int logger in LoggerSerials)
                                 {
                                     // Each logger has its own try, so a false return or exception
                                     // marks the run failed while the remaining loggers are still
@@ -236,7 +232,7 @@ namespace Valmebex.SydeRex.Foundation
                                     {
                                         foreach (Histogram histogram in epoch.Histograms)
                                         {
-                                            if ((context.Histograms.Where(h => h.epoch_id == exists.id && h.timestamp == histogram.timestamp).FirstOrDefault()) == null)
+                                            if (context.Histograms.Where(h => h.epoch_id == exists.id && h.timestamp == histogram.timestamp).FirstOrDefault() == null)
                                             {
                                                 exists.Histograms.Add(histogram);
                                             }
@@ -319,7 +315,7 @@ namespace Valmebex.SydeRex.Foundation
                         {
                             try
                             {
-                                loggerDataArray[i] = ServiceHelper.Convert((loggers)[i], userId);
+                                loggerDataArray[i] = ServiceHelper.Convert(loggers[i], userId);
                             }
                             catch (Exception ex)
                             {
