@@ -250,12 +250,12 @@ namespace Valmebex.SydeRex.Foundation
         void waveformGenerateWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             WaveformGenerationParams waveformDataParams = (e.Argument as WaveformGenerationParams);
-            WaveFileReader waveformMp3Stream = new WaveFileReader(waveformDataParams.Path);
+            WaveFileReader waveformFileStream = new WaveFileReader(waveformDataParams.Path);
             WaveChannel32 waveformInputStream = null;
             // the streams are closed even when the channel rejects the file or a read fails
             try
             {
-                waveformInputStream = new WaveChannel32(waveformMp3Stream);
+                waveformInputStream = new WaveChannel32(waveformFileStream);
 
                 waveformInputStream.Sample += waveStream_Sample;
 
@@ -273,7 +273,7 @@ namespace Valmebex.SydeRex.Foundation
                 int currentPointIndex = 0;
                 float[] waveformCompressedPoints = new float[waveformDataParams.Points];
             
-                List<float> waveformData = new List<float>(); ;
+                List<float> waveformData = new List<float>();
                 List<int> waveMaxPointIndexes = new List<int>();
                 // Thresholds grow evenly up to frameCount. Example: frameCount 4000 and 2000 points
                 // give rounded thresholds 2, 4, 6, …, 4000.
@@ -337,9 +337,9 @@ namespace Valmebex.SydeRex.Foundation
                     waveformInputStream.Dispose();
                     waveformInputStream = null;
                 }
-                waveformMp3Stream.Close();
-                waveformMp3Stream.Dispose();
-                waveformMp3Stream = null;
+                waveformFileStream.Close();
+                waveformFileStream.Dispose();
+                waveformFileStream = null;
             }
         }
         /// <summary>
