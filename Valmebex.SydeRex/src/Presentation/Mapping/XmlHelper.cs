@@ -472,7 +472,7 @@ public class XmlHelper {
                     // The exact type test matches only plain XmlElement nodes, and only direct
                     // children are searched. The first child with the name wins, so later children
                     // with the same name are never read.
-                    if (node.GetType() == type && ((node as XmlNode).Name == name))
+                    if (node.GetType() == type && node.Name == name)
 					{
                         return (node as XmlElement);
 					}
@@ -481,7 +481,7 @@ public class XmlHelper {
 			}
             foreach (XmlNode node in e.ChildNodes)
 			{
-                if (node.GetType() == type && ((node as XmlNode).Name == name))
+                if (node.GetType() == type && node.Name == name)
 				{
                     return (node as XmlElement);
 				}
