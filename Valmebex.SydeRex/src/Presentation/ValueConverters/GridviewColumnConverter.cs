@@ -23,24 +23,22 @@ namespace Valmebex.SydeRex.Presentation.ValueConverters
             var dataTable = value as System.Data.DataColumnCollection;
             if (dataTable != null)
             {
-                var r_ = new List<System.Windows.Controls.GridViewColumn>();
+                var columns = new List<System.Windows.Controls.GridViewColumn>();
                 //Serial
                 {
                     var column = new System.Windows.Controls.GridViewColumn();
                     column.Header = Properties.Resources.sSerial;
                     column.CellTemplate = this.SerialCellTemplate;
-                    var bidConherence = new System.Windows.Data.Binding("Item[0]");
-                    column.DisplayMemberBinding = bidConherence;
-                    r_.Add(column);
+                    column.DisplayMemberBinding = new System.Windows.Data.Binding("Item[0]");
+                    columns.Add(column);
                 }
                 //Address
                 {
                     var column = new System.Windows.Controls.GridViewColumn();
                     column.Header = Properties.Resources.sAddress;
                     column.CellTemplate = this.AddressCellTemplate;
-                    var bidConherence = new System.Windows.Data.Binding("Item[1]");
-                    column.DisplayMemberBinding = bidConherence;
-                    r_.Add(column);
+                    column.DisplayMemberBinding = new System.Windows.Data.Binding("Item[1]");
+                    columns.Add(column);
                 }
 
                 // Starts at 2 because indexes 0 and 1 are already covered. A five-column table
@@ -48,16 +46,14 @@ namespace Valmebex.SydeRex.Presentation.ValueConverters
                 // with fewer than three columns gives only the fixed pair.
                 for (var c = 2; c < dataTable.Count; c++)
                 {
-                    Binding bid = null;
                     var column = new System.Windows.Controls.GridViewColumn();
                     column.CellTemplate = CellTemplate;
                     column.HeaderTemplate = this.HeaderTemplate;
                     column.Header = dataTable[c].ColumnName;
-                    bid = new Binding("Item[" + c.ToString() + "]");
-                    column.DisplayMemberBinding = bid;
-                    r_.Add(column);
+                    column.DisplayMemberBinding = new Binding("Item[" + c.ToString() + "]");
+                    columns.Add(column);
                 }
-                return r_;
+                return columns;
             }
             // Any other input leaves the target's current value unchanged.
             return Binding.DoNothing;
