@@ -38,7 +38,7 @@ namespace Valmebex.SydeRex.Presentation.Controls
         public DateTime Value
         {
             get { return (DateTime)GetValue(ValueProperty); }
-            set { SetValue(ValueProperty, (value)); }
+            set { SetValue(ValueProperty, value); }
         }
 
         private static void TimeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -118,7 +118,7 @@ namespace Valmebex.SydeRex.Presentation.Controls
         private bool IsTimeValid()
         {
            DateTime result;
-          if(DateTime.TryParse(Text.ToString(), out result))
+          if(DateTime.TryParse(Text, out result))
           {
               return true;
           }
