@@ -28,7 +28,7 @@ namespace Valmebex.SydeRex.Presentation.Views
             }
             catch (Exception ex)
             {
-                SL.Out("error obtaining filename for index " + p_index.ToString(), ex);
+                ViewLog.Out("error obtaining filename for index " + p_index.ToString(), ex);
             }
         }
 

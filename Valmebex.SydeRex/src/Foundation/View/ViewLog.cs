@@ -6,7 +6,7 @@ namespace Valmebex.SydeRex.Foundation.View
     /// <summary>
     /// Static logger for the views: writes an error with its exception to the program's log.
     /// </summary>
-    public static class SL
+    public static class ViewLog
     {
         private const string TAG = "View";
 
